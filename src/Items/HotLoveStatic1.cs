@@ -1,0 +1,12 @@
+using UnityEngine;
+using Five;
+
+namespace Water.Items
+{
+	/// <summary>
+	/// Level piece that inherits the hot behaviour from HotItem.
+	/// </summary>
+	public class HotLoveStatic1 : HotItem
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Water.Items
+{
+    /// <summary>
+    /// Level piece with no data. It is spawned by its class name.
+    /// </summary>
+    public class ShapeStatic4 : Item
+    {
+
+    }
+}
