@@ -72,13 +72,6 @@ namespace Water.Items
 				return;
 			}
 
-			// Level data can hand the smile over to other code, which then calls ForceSmile
-			// itself.
-			if (this.data.manualSmile)
-			{
-				return;
-			}
-
 			// Rebuilt each frame, so water that drains away lowers the fill again.
 			this.statusDict.Clear();
 
@@ -100,8 +93,9 @@ namespace Water.Items
 			}
 
 			// Smiles only when every trigger holds water. A glass with no triggers smiles on its
-			// first frame.
-			if (this.statusDict.Count >= this.triggers.Length)
+			// first frame. Level data can hand the smile over to other code, which then calls
+			// ForceSmile itself; the fill is still tracked for it.
+			if (!this.data.manualSmile && this.statusDict.Count >= this.triggers.Length)
 			{
 				this.ForceSmile();
 			}

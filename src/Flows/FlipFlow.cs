@@ -1,0 +1,54 @@
+using Water.Items;
+using Water.Flows.Views;
+using Five;
+
+namespace Water.Flows {
+	/// <summary>
+	/// The "flip" set plays as the main one, but its glass carries a FlipGlass: touching a hot piece
+	/// ends the run unless the player pays for a revive.
+	/// </summary>
+	public class FlipFlow : MainFlow {
+		private bool isReviveOffered;
+
+		public override void OnItemSpawned(Item item) {
+			base.OnItemSpawned(item);
+
+			var flipGlass = item.GetComponent<FlipGlass>();
+			if (flipGlass != null) {
+				flipGlass.onCollided.AddListener(OnCollided);
+			}
+		}
+
+		/// <summary>
+		/// While the revive is offered the level neither completes nor times out.
+		/// </summary>
+		public override State OnUpdate() {
+			if (isReviveOffered) {
+				return State.Playing;
+			}
+
+			return base.OnUpdate();
+		}
+
+		/// <summary>
+		/// Called by the view once the revive is paid. The clock starts again, so the time spent on
+		/// the offer is not lost.
+		/// </summary>
+		public void Revive() {
+			isReviveOffered = false;
+			SceneSingleton<LevelController>.Instance.ResetSimulationTimer();
+			SceneSingleton<GameController>.Instance.EnableTimer();
+		}
+
+		private void OnCollided() {
+			var game = SceneSingleton<GameController>.Instance;
+			if (isReviveOffered || game.IsCompleted || game.IsRetrying) {
+				return;
+			}
+
+			isReviveOffered = true;
+			game.DisableTimer();
+			((FlipFlowView)game.View).ShowRevive();
+		}
+	}
+}
