@@ -1,0 +1,178 @@
+using System.Linq;
+using Albeza;
+using Five;
+using UnityEngine;
+using UnityEngine.UI;
+using Water.Items;
+using Object = UnityEngine.Object;
+
+namespace Water.Player
+{
+    /// <summary>
+    /// The scenes the code loads. Each builder makes the scene's objects and fills their null references with blank
+    /// placeholders (Build.Fill); only what a job needs is set by hand.
+    /// </summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Host.RegisterScene("Main", MainScene);
+            Host.RegisterScene("Game", () =>
+            {
+                Build.Component<LevelController>("LevelController");
+                Build.Component<DrawController>("DrawController");
+                Build.Component<GameController>("GameController");
+            });
+            Host.RegisterScene("Levels", Levels);
+            Host.RegisterScene("Challenges", () =>
+            {
+                var challenges = Build.Component<ChallengesController>("Challenges", Build.Ui("Canvas"));
+                Build.Text(challenges.dontDropCompleted.transform, "dontDropCompleted", "COMPLETED");
+            });
+            Host.RegisterScene("Shop", Shop);
+            Host.RegisterScene("Cosmetic", Cosmetic);
+            Host.RegisterScene("Settings", () => Build.Component<SettingsController>("Settings", Build.Ui("Canvas")));
+            Host.RegisterScene("GDPR", Gdpr);
+            Host.RegisterScene("Gacha", () => Build.Component<GachaController>("Gacha", Build.Ui("Canvas")));
+            Host.RegisterScene("GachaBall", GachaBall);
+            Host.RegisterScene("CompleteStars", () => Build.Component<CompleteStarsController>("CompleteStars", Build.Ui("Canvas")));
+            Host.RegisterScene("NotEnoughCoins", () => Build.Component<NotEnoughCoinsController>("NotEnoughCoins", Build.Ui("Canvas")));
+        }
+
+        /// <summary>
+        /// The first scene: the services (app, SDK, store, fade, audio, coin effect), the camera, the Spawner, the menu
+        /// with its pipe pouring into its glass, and the coins and hints panels.
+        /// </summary>
+        private static void MainScene()
+        {
+            var app = Build.Component<AppController>("AppController");
+            var albeza = Build.Component<AlbezaController>("AlbezaController");
+            albeza.onSecurePrefsInitialized.AddListener(app.OnSecurePrefsInitialized);
+            Build.Component<IAPManager>("IAPManager");
+            Build.Component<PanelFade>("PanelFade", Build.Ui("Fade"));
+            Build.Component<AudioManager>("AudioManager");
+            Build.Component<CurrencyEffectController>("CurrencyEffect", Build.Ui("Effects"));
+
+            var camera = Build.Object("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<CameraEx>();
+            var lineCamera = Build.Object("LineCamera").AddComponent<LineCamera>();
+            lineCamera.targetCamera = Build.Object("camera", lineCamera.transform).AddComponent<Camera>();
+            lineCamera.targetCamera.targetTexture = new RenderTexture(1024, 1024, 0);
+            Build.Component<WaterCamera>("WaterCamera");
+            var spawner = Build.Object("Spawner").AddComponent<Spawner>();
+            spawner.entries = Prefabs.SpawnerPrefabs.Select(n => new Spawner.Entry { name = n, prefab = Resources.Load<GameObject>("Spawner/" + n) }).ToArray();
+
+            var main = Build.Object("MainController").AddComponent<MainController>();
+            var canvas = Build.Ui("canvas", main.transform);
+            main.canvas = canvas.gameObject.AddComponent<Canvas>();
+            main.mainObjects = Build.Object("mainObjects", main.transform).transform;
+            main.levelText = Build.Text(canvas, "levelText");
+            main.titleImage = Build.Ui("titleImage", canvas, 540, 1500).gameObject.AddComponent<Image>();
+            main.buttonPlay = Build.Ui("buttonPlay", canvas, 540, 500);
+            main.glassAnchor = Build.Ui("glassAnchor", canvas, 540, 0);
+            main.panelGDPR = Build.Ui("panelGDPR", canvas);
+            Build.Text(main.panelGDPR, "panelGDPR", "Privacy consent: ShowGDPR");
+            main.panelCrossPromo = Build.Ui("panelCrossPromo", canvas, 540, 200);
+            Build.Fill(main.panelCrossPromo.gameObject.AddComponent<PanelCrossPromo>());
+            main.pipe = Object.Instantiate(Resources.Load<Pipe>("Items/Pipe"), main.mainObjects);
+            main.pipe.transform.position = new Vector3(0, 3);
+            main.pipe.data = new Pipe.Data { direction = Pipe.Direction.Bottom, velocity = 1, waterInterval = 0.05f, waterCount = 40 };
+            main.glass = Object.Instantiate(Resources.Load<Glass>("Items/Glass"), main.mainObjects);
+            Build.Fill(main);
+
+            var hud = Build.Ui("hud");
+            var coins = Build.Ui("panelCoins", hud, 200, 1850).gameObject.AddComponent<PanelCoins>();
+            coins.valueText = Build.Text(coins.transform, "coins");
+            var hints = Build.Ui("panelHints", hud, 880, 1850).gameObject.AddComponent<PanelHints>();
+            hints.valueText = Build.Text(hints.transform, "hints");
+        }
+
+        /// <summary>Chapter cards and level tiles are copies of inactive templates.</summary>
+        private static void Levels()
+        {
+            var canvas = Build.Ui("Canvas");
+            var levels = canvas.gameObject.AddComponent<LevelsController>();
+            levels.categoryPrefab = Build.Component<LevelsCategoryItem>("chapter", canvas);
+            levels.categoryPrefab.gameObject.SetActive(false);
+            var tile = Build.Ui("level", canvas).gameObject.AddComponent<LevelsItem>();
+            tile.starImages = Enumerable.Range(1, 3).Select(i => Build.Ui("star" + i, tile.transform).gameObject.AddComponent<Image>()).ToArray();
+            levels.levelPrefab = Build.Fill(tile);
+            tile.gameObject.SetActive(false);
+            Build.Fill(levels);
+        }
+
+        /// <summary>One store button per product; the bundle's button is the one the shop hides once it is bought.</summary>
+        private static void Shop()
+        {
+            var canvas = Build.Ui("Canvas");
+            var shop = canvas.gameObject.AddComponent<ShopController>();
+            shop.buttonBundle1 = Build.Ui("bundle.1", canvas).gameObject.AddComponent<Button>();
+            shop.buttonWatchVideo = Build.Ui("buttonWatchVideo", canvas, 540, 300);
+            foreach (var id in new[] { "coins.1", "coins.2", "coins.3", "coins.4", "bundle.1" })
+            {
+                var item = (id == "bundle.1" ? shop.buttonBundle1.transform : Build.Ui(id, canvas)).gameObject.AddComponent<IAPItem>();
+                item.id = Application.identifier + "." + id;
+                item.priceText = Build.Text(item.transform, id + " price");
+                if (id != "bundle.1") item.valueText = Build.Text(item.transform, id);
+            }
+
+            Build.Fill(shop);
+        }
+
+        /// <summary>The row templates carry their state panels, each with a label so the state shows.</summary>
+        private static void Cosmetic()
+        {
+            var canvas = Build.Ui("Canvas");
+            var cosmetic = canvas.gameObject.AddComponent<CosmeticController>();
+            cosmetic.waterPrefab = Row<CosmeticWaterItem>("water", canvas);
+            cosmetic.glassPrefab = Row<CosmeticGlassItem>("glass", canvas);
+            cosmetic.pencilPrefab = Row<CosmeticPencilItem>("pencil", canvas);
+            Build.Fill(cosmetic);
+        }
+
+        private static GameObject Row<T>(string name, Transform parent) where T : MonoBehaviour
+        {
+            var row = Build.Component<T>(name, parent).gameObject;
+            foreach (var state in new[] { "panelLocked", "panelUnlocked", "panelEquipped", "panelTimer" })
+            {
+                var panel = row.transform.Cast<Transform>().First(t => t.name == state);
+                if (state != "panelTimer") Build.Text(panel, name + " state", state.Substring(5).ToUpperInvariant());
+                if (state == "panelTimer") panel.gameObject.SetActive(false);
+            }
+
+            row.SetActive(false);
+            return row;
+        }
+
+        /// <summary>The consent pages; the two toggles sit on the settings page.</summary>
+        private static void Gdpr()
+        {
+            var gdpr = Build.Component<GDPRController>("GDPR", Build.Ui("Canvas"));
+            foreach (var page in new[] { gdpr.panelIntro, gdpr.panelSettingsIntro, gdpr.panelSettings, gdpr.panelSad })
+            {
+                Build.Text(page, page.name, page.name.Substring(5).ToUpperInvariant());
+                page.gameObject.SetActive(false);
+            }
+
+            foreach (var toggle in new[] { gdpr.toggleAnalytics, gdpr.toggleAds })
+            {
+                toggle.transform.SetParent(gdpr.panelSettings, false);
+                toggle.name = toggle == gdpr.toggleAds ? "ads" : "analytics";
+                toggle.stateText.name = toggle.name;
+            }
+        }
+
+        /// <summary>The box holds five balls, and the rewarded ball has three colours to show.</summary>
+        private static void GachaBall()
+        {
+            var canvas = Build.Ui("Canvas");
+            var gacha = canvas.gameObject.AddComponent<GachaBallController>();
+            gacha.gachaBalls = Enumerable.Range(1, 5).Select(i => Build.Ui("ball" + i, canvas, i * 100, 900)).ToArray();
+            gacha.gachaBallSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+            Build.Fill(gacha);
+        }
+    }
+}
