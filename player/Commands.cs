@@ -20,6 +20,8 @@ namespace Water.Player
         /// <summary>Frames run after a command, until no fade, scene change or disabled input is pending.</summary>
         private const int MaxSettleFrames = 600;
 
+        private static int settleStart;
+
         /// <summary>Runs one command line and returns what the screen shows after it.</summary>
         public static string Execute(string line)
         {
@@ -58,6 +60,7 @@ namespace Water.Player
                     return "unknown command: " + words[0];
             }
 
+            settleStart = Time.frameCount;
             if (words[0] != "wait") Settle();
             return (result.Length > 0 ? result + "\n" : string.Empty) + Screen();
         }
@@ -65,9 +68,11 @@ namespace Water.Player
         /// <summary>Runs frames until the game waits for the user: no fade, no pending scene change, input enabled.</summary>
         public static void Settle()
         {
-            Host.Step();
-            Host.Step();
-            for (var i = 0; i < MaxSettleFrames && !Host.QuitRequested && Busy(); i++) Host.Step();
+            for (var quiet = 0; quiet < 3; quiet = Busy() ? 0 : quiet + 1)
+            {
+                Host.Step();
+                if (Host.QuitRequested || Time.frameCount > settleStart + MaxSettleFrames) break;
+            }
         }
 
         private static bool Busy()

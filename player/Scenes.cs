@@ -19,9 +19,9 @@ namespace Water.Player
             Host.RegisterScene("Main", MainScene);
             Host.RegisterScene("Game", () =>
             {
+                Build.Component<GameController>("GameController");
                 Build.Component<LevelController>("LevelController");
                 Build.Component<DrawController>("DrawController");
-                Build.Component<GameController>("GameController");
             });
             Host.RegisterScene("Levels", Levels);
             Host.RegisterScene("Challenges", () =>
