@@ -1,3 +1,4 @@
+// Stand-in for the engine's hinge joint on the pinwheel prefab (the plain physics stand-in has no collision response).
 using UnityEngine;
 
 namespace Water.Player
