@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using Object = UnityEngine.Object;
 
 namespace Water.Player
@@ -44,8 +45,9 @@ namespace Water.Player
 
         /// <summary>
         /// Gives every null serialized reference of the component a blank placeholder: a child object carrying the
-        /// field's component type (itself filled, for the game's own types), a blank sprite, texture or clip, or an
-        /// empty array. What a job needs is set by hand afterwards.
+        /// field's component type (itself filled, for the game's own types), a blank sprite, texture or clip, an
+        /// empty array, or an event with no listeners (as the engine's serializer makes). What a job needs is set by
+        /// hand afterwards.
         /// </summary>
         public static T Fill<T>(T component, int depth = 0) where T : Component
         {
@@ -56,6 +58,7 @@ namespace Water.Player
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsNotSerialized) continue;
                     var value = f.GetValue(component);
                     if (f.FieldType.IsArray && value == null) f.SetValue(component, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    if (value == null && typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) f.SetValue(component, Activator.CreateInstance(f.FieldType));
                     if (value is Object o && o != null || !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(component, Placeholder(f.FieldType, f.Name, component.transform, depth));
                 }

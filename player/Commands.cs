@@ -87,7 +87,7 @@ namespace Water.Player
         /// <summary>
         /// Calls the public handler on a live, active component of the type. With several, arg picks one by the
         /// name of its object, by a public field that equals it, or by its 1-based position; else the newest one.
-        /// Otherwise arg is the handler's argument.
+        /// Otherwise arg is the handler's argument; for a component parameter, the name of the live object that has it.
         /// </summary>
         public static string Tap(string target, string arg)
         {
@@ -105,7 +105,11 @@ namespace Water.Player
             object[] args = null;
             if (method.GetParameters().Length == 1)
             {
-                args = new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+                var type = method.GetParameters()[0].ParameterType;
+                args = new[] { typeof(Component).IsAssignableFrom(type)
+                    ? Host.LiveObjects.Where(o => o.activeInHierarchy && o.name == arg).Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null)
+                    : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture) };
+                if (args[0] == null) return "no active object " + arg + " with a " + type.Name;
             }
             else if (arg != null)
             {

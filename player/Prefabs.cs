@@ -73,7 +73,8 @@ namespace Water.Player
 
         /// <summary>
         /// A level piece: its component, a body where it moves (falling pieces sleep until the simulation starts,
-        /// pinned ones are held), a circle or box collider, and what the editor's Reset would wire.
+        /// pinned ones are held), a circle or box collider, and what the editor's Reset would wire. The pinwheel has
+        /// two crossed blades and its hinge (PinwheelHinge); the glass comes to rest where it lands (GlassRest).
         /// </summary>
         private static Object Piece(Type type)
         {
@@ -103,6 +104,7 @@ namespace Water.Player
             {
                 ((BoxCollider2D)go.GetComponent<Collider2D>()).size = new Vector2(1.2f, 1.6f);
                 go.AddComponent<FlipGlass>();
+                go.AddComponent<GlassRest>();
                 for (var i = 0; i < 3; i++)
                 {
                     var trigger = Build.Object("trigger" + i, go.transform).AddComponent<CircleCollider2D>();
@@ -115,6 +117,7 @@ namespace Water.Player
             if (name == "PinwheelPower1")
             {
                 ((BoxCollider2D)go.GetComponent<Collider2D>()).size = new Vector2(2.4f, 0.4f);
+                go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 2.4f);
                 go.AddComponent<PinwheelHinge>();
             }
 
@@ -133,11 +136,26 @@ namespace Water.Player
             return Build.Fill(item);
         }
 
-        /// <summary>The play view of a class: its texts and panels are blank placeholders named after their fields.</summary>
+        /// <summary>
+        /// The play view of a class: its texts and panels are blank placeholders named after their fields; the texts of
+        /// a challenge view's result and revive panels sit on those panels, so they show with them.
+        /// </summary>
         private static Object View<T>(string levelClass) where T : BaseFlowView
         {
             var view = Build.Fill(Build.Ui("View " + levelClass).gameObject.AddComponent<T>());
             if (view is MainFlowView main) main.tutorialChallenges.gameObject.SetActive(false);
+            if (view is DontDropFlowView dontDrop)
+            {
+                dontDrop.rewardText.transform.SetParent(dontDrop.panelResult, false);
+                dontDrop.rewardVideoText.transform.SetParent(dontDrop.panelResult, false);
+            }
+
+            if (view is FlipFlowView flip)
+            {
+                flip.starsText.transform.SetParent(flip.panelCompleted, false);
+                flip.revivePriceText.transform.SetParent(flip.panelRevive, false);
+            }
+
             return view;
         }
 

@@ -31,7 +31,11 @@ namespace Water.Player
             });
             Host.RegisterScene("Shop", Shop);
             Host.RegisterScene("Cosmetic", Cosmetic);
-            Host.RegisterScene("Settings", () => Build.Component<SettingsController>("Settings", Build.Ui("Canvas")));
+            Host.RegisterScene("Settings", () =>
+            {
+                var settings = Build.Component<SettingsController>("Settings", Build.Ui("Canvas"));
+                Build.Text(settings.buttonPrivacy.transform, "buttonPrivacy", "PRIVACY");
+            });
             Host.RegisterScene("GDPR", Gdpr);
             Host.RegisterScene("Gacha", () => Build.Component<GachaController>("Gacha", Build.Ui("Canvas")));
             Host.RegisterScene("GachaBall", GachaBall);
@@ -90,18 +94,32 @@ namespace Water.Player
             hints.valueText = Build.Text(hints.transform, "hints");
         }
 
-        /// <summary>Chapter cards and level tiles are copies of inactive templates.</summary>
+        /// <summary>
+        /// Chapter cards and level tiles are copies of inactive templates; the cards sit on the chapter panel, the tiles
+        /// and the chapter's totals on the level panel, so one page shows at a time. Lock panels and check marks carry a
+        /// label so their state shows.
+        /// </summary>
         private static void Levels()
         {
             var canvas = Build.Ui("Canvas");
             var levels = canvas.gameObject.AddComponent<LevelsController>();
-            levels.categoryPrefab = Build.Component<LevelsCategoryItem>("chapter", canvas);
-            levels.categoryPrefab.gameObject.SetActive(false);
+            var card = levels.categoryPrefab = Build.Component<LevelsCategoryItem>("chapter", canvas);
+            card.starNeededText.transform.SetParent(card.panelLocked, false);
             var tile = Build.Ui("level", canvas).gameObject.AddComponent<LevelsItem>();
             tile.starImages = Enumerable.Range(1, 3).Select(i => Build.Ui("star" + i, tile.transform).gameObject.AddComponent<Image>()).ToArray();
             levels.levelPrefab = Build.Fill(tile);
-            tile.gameObject.SetActive(false);
+            Build.Text(tile.checkImage.transform, "check", "COMPLETED");
+            foreach (var locked in new[] { card.panelLocked, tile.panelLocked }) Build.Text(locked, "locked", "LOCKED");
             Build.Fill(levels);
+            card.transform.SetParent(levels.categoryContent, false);
+            tile.transform.SetParent(levels.levelContent, false);
+            levels.comingSoon.SetParent(levels.categoryContent, false);
+            levels.categoryContent.SetParent(levels.panelCategory, false);
+            var levelPage = new Component[] { levels.levelContent, levels.levelStarText, levels.levelCompletedBar, levels.levelCompletedText };
+            foreach (var c in levelPage) c.transform.SetParent(levels.panelLevels, false);
+
+            card.gameObject.SetActive(false);
+            tile.gameObject.SetActive(false);
         }
 
         /// <summary>One store button per product; the bundle's button is the one the shop hides once it is bought.</summary>
@@ -122,7 +140,10 @@ namespace Water.Player
             Build.Fill(shop);
         }
 
-        /// <summary>The row templates carry their state panels, each with a label so the state shows.</summary>
+        /// <summary>
+        /// The row templates carry their state panels, each with a label so the state shows; the countdown sits on its
+        /// timer panel.
+        /// </summary>
         private static void Cosmetic()
         {
             var canvas = Build.Ui("Canvas");
@@ -140,7 +161,9 @@ namespace Water.Player
             {
                 var panel = row.transform.Cast<Transform>().First(t => t.name == state);
                 if (state != "panelTimer") Build.Text(panel, name + " state", state.Substring(5).ToUpperInvariant());
-                if (state == "panelTimer") panel.gameObject.SetActive(false);
+                if (state != "panelTimer") continue;
+                row.transform.Cast<Transform>().First(t => t.name == "panelTimerText").SetParent(panel, false);
+                panel.gameObject.SetActive(false);
             }
 
             row.SetActive(false);

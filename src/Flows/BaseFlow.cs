@@ -54,10 +54,7 @@ namespace Water.Flows {
 		}
 
 		public virtual void OnSimulationStarted() {
-			// Open pipes
-			for (int i = 0; i < pipes.Count; i++) {
-				pipes[i].Open();
-			}
+			OpenPipes();
 		}
 
 		public virtual State OnUpdate() {
@@ -75,6 +72,15 @@ namespace Water.Flows {
 		}
 
 		/// <summary>
+		/// Opening a pipe that is already open changes nothing, so a set may open them earlier.
+		/// </summary>
+		protected void OpenPipes() {
+			for (int i = 0; i < pipes.Count; i++) {
+				pipes[i].Open();
+			}
+		}
+
+		/// <summary>
 		/// The main set keeps the default prefix that level select reads. Any other set gets its own,
 		/// e.g. "thumbs_precise_", so its previews never overwrite those of the main levels.
 		/// </summary>
@@ -88,8 +94,10 @@ namespace Water.Flows {
 
 		/// <summary>
 		/// Records the win: the stars, the playtime of every attempt so far, and the next level of the
-		/// set as the one to play, while there is one. A retry that is already running wins over a
-		/// late completion, as in GameController, so nothing is recorded then.
+		/// set as the one to play. The main set stays on its last level; a challenge set moves past
+		/// it, which is how ChallengesController counts every level done before it starts over. A
+		/// retry that is already running wins over a late completion, as in GameController, so
+		/// nothing is recorded then.
 		/// </summary>
 		protected State Complete() {
 			if (SceneSingleton<GameController>.Instance.IsRetrying) {
@@ -105,7 +113,7 @@ namespace Water.Flows {
 			app.ResetLevelPlaytime(levelClass, level);
 
 			// Choose next level
-			if (level < app.GetLevelCount(levelClass)) {
+			if (level < app.GetLevelCount(levelClass) || levelClass != "main") {
 				app.ChooseLevel(levelClass, level + 1);
 			}
 

@@ -4,8 +4,10 @@ using Five;
 
 namespace Water.Flows {
 	/// <summary>
-	/// The "flip" set plays as the main one, but its glass carries a FlipGlass: touching a hot piece
-	/// ends the run unless the player pays for a revive.
+	/// The "flip" set: the pipes pour into the standing glass as soon as the level is ready, and the
+	/// first stroke sets the glass free. A stroke drawn once the glass is full wins at once; an
+	/// earlier one lets the glass fall, and when its FlipGlass touches a hot piece the run ends
+	/// unless the player pays for a revive.
 	/// </summary>
 	public class FlipFlow : MainFlow {
 		private bool isReviveOffered;
@@ -16,6 +18,19 @@ namespace Water.Flows {
 			var flipGlass = item.GetComponent<FlipGlass>();
 			if (flipGlass != null) {
 				flipGlass.onCollided.AddListener(OnCollided);
+			}
+		}
+
+		public override void OnReady() {
+			OpenPipes();
+		}
+
+		public override void OnSimulationStarted() {
+			base.OnSimulationStarted();
+
+			// Set the glasses free
+			for (int i = 0; i < glasses.Count; i++) {
+				glasses[i].rb.isKinematic = false;
 			}
 		}
 

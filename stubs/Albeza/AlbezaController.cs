@@ -1,6 +1,7 @@
 // Stand-in for Albeza's SDK controller (ads, consent, settings, input blocking): a plain local version.
-// Ads are always available and only printed; consent and settings are kept in SecurePrefs.
+// Ads are always available and only printed; consent choices and settings are kept in SecurePrefs, the consent confirmation in its own file.
 using System;
+using System.IO;
 using Five;
 using UnityEngine;
 using UnityEngine.Events;
@@ -22,7 +23,7 @@ namespace Albeza
 
         private const string AnalyticsConsentKey = "gdpr_analytics";
         private const string AdsConsentKey = "gdpr_ads";
-        private const string ConsentConfirmedKey = "gdpr_confirmed";
+        private const string ConsentConfirmedFile = "gdpr_confirmed";
         private const string MuteMusicKey = "mute_music";
         private const string MuteSFXKey = "mute_sfx";
         private const string RemoveAdsKey = "remove_ads";
@@ -59,9 +60,10 @@ namespace Albeza
             get { return SecurePrefs.GetBool(AdsConsentKey); }
         }
 
+        /// <summary>The SDK keeps the confirmation in its own file, apart from SecurePrefs, so a cloud restore keeps it.</summary>
         public bool IsGDPRConsentConfirmed
         {
-            get { return SecurePrefs.GetBool(ConsentConfirmedKey); }
+            get { return File.Exists(Path.Combine(PersistentDataPath, ConsentConfirmedFile)); }
         }
 
         /// <summary>Whether the player is where GDPR applies; the stand-in takes that it does.</summary>
@@ -133,7 +135,7 @@ namespace Albeza
 
         public void ConfirmGDPRConsent()
         {
-            SecurePrefs.SetBool(ConsentConfirmedKey, true);
+            File.WriteAllText(Path.Combine(PersistentDataPath, ConsentConfirmedFile), "1");
         }
 
         public void ToggleMuteMusic()
@@ -161,7 +163,7 @@ namespace Albeza
         public void ShowInterstitialAd()
         {
             if (HasRemoveAds) return;
-            Debug.Log("Ad: interstitial");
+            Debug.Log("Ad: interstitial (" + interstitialMethod + ")");
         }
 
         /// <summary>Reloads the ads; the stand-in's are always loaded.</summary>

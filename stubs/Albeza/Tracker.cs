@@ -19,7 +19,10 @@ namespace Albeza
         public static event Action<Dictionary<string, object>> onPayloadBasicCreated;
         public static event Action<Dictionary<string, object>> onPayloadIAPCreated;
 
-        /// <summary>Logs event id with the payloads merged in order (a later key wins), then refreshes the user properties.</summary>
+        // The user properties as last sent; only the changed ones are printed.
+        private static readonly Dictionary<string, string> userPropertiesSent = new Dictionary<string, string>();
+
+        /// <summary>Logs event id with the payloads merged in order (a later key wins), then refreshes the user properties and prints those that changed.</summary>
         public void Log(string id, params Dictionary<string, object>[] payloads)
         {
             var merged = new Dictionary<string, string>();
@@ -36,6 +39,9 @@ namespace Albeza
             if (onEventLogged != null) onEventLogged(id, merged);
             var userProperties = new Dictionary<string, string>();
             if (onUserPropertiesUpdated != null) onUserPropertiesUpdated(userProperties);
+            var changed = userProperties.Where(p => !userPropertiesSent.TryGetValue(p.Key, out var sent) || sent != p.Value).ToList();
+            foreach (var pair in changed) userPropertiesSent[pair.Key] = pair.Value;
+            if (changed.Count > 0) Debug.Log("Tracker: user properties {" + string.Join(", ", changed.Select(p => p.Key + "=" + p.Value)) + "}");
         }
 
         public static Dictionary<string, object> PayloadBasic()
@@ -69,6 +75,7 @@ namespace Albeza
             onUserPropertiesUpdated = null;
             onPayloadBasicCreated = null;
             onPayloadIAPCreated = null;
+            userPropertiesSent.Clear();
         }
     }
 }

@@ -72,18 +72,18 @@ namespace UnityEngine
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
 
+            // As in the engine, Start comes before the first physics step, also for what another Start creates.
+            for (var pending = Unstarted(); pending.Count > 0; pending = Unstarted())
+            {
+                foreach (var b in pending) StartOnce(b);
+            }
+
             Physics2D.Step(FrameTime);
 
             foreach (var b in Behaviours())
             {
                 if (!IsRunning(b)) continue;
-                if (!b.started)
-                {
-                    b.started = true;
-                    var r = Send(b, "Start");
-                    if (r is IEnumerator e) b.StartCoroutine(e);
-                }
-
+                StartOnce(b);
                 if (IsRunning(b)) Send(b, "Update");
             }
 
@@ -140,6 +140,16 @@ namespace UnityEngine
         private static List<MonoBehaviour> Behaviours() { return components.OfType<MonoBehaviour>().ToList(); }
 
         private static bool IsRunning(MonoBehaviour b) { return b.live && !b.destroyed && !b.pendingDestroy && !b.gameObject.pendingDestroy; }
+
+        private static List<MonoBehaviour> Unstarted() { return Behaviours().Where(b => !b.started && IsRunning(b)).ToList(); }
+
+        private static void StartOnce(MonoBehaviour b)
+        {
+            if (b.started || !IsRunning(b)) return;
+            b.started = true;
+            var r = Send(b, "Start");
+            if (r is IEnumerator e) b.StartCoroutine(e);
+        }
 
         private static void RunCoroutines(bool endOfFrame)
         {

@@ -25,11 +25,16 @@ namespace Water.Flows.Views {
 		}
 
 		/// <summary>
-		/// Plays the level that the win chose for this class, behind the same fade as a retry.
+		/// Plays the level that the win chose for this class, behind the same fade as a retry. Past
+		/// the last level of a challenge set it starts over from level 1, as the challenges screen does.
 		/// </summary>
 		public void Next() {
+			var app = Singleton<AppController>.Instance;
 			var gameClass = SceneSingleton<GameController>.Instance.CurrentGameClass;
-			GameController.SetGameInfo(gameClass, Singleton<AppController>.Instance.GetLevelCurrent(gameClass));
+			if (app.GetLevelCurrent(gameClass) > app.GetLevelCount(gameClass)) {
+				app.ChooseLevel(gameClass, 1);
+			}
+			GameController.SetGameInfo(gameClass, app.GetLevelCurrent(gameClass));
 
 			// Disable input
 			Singleton<AlbezaController>.Instance.DisableInput();
