@@ -1,0 +1,87 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Water.Tests
+{
+    /// <summary>Issue 6: hints, the not-enough-coins popup and the complete-stars offer, in main level 1.</summary>
+    public class HintTests
+    {
+        private static Hint[] Hints()
+        {
+            return Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Hint>()).Where(h => h != null).ToArray();
+        }
+
+        [Fact]
+        public void HintIsPaidOnceWithCoinsAndShownAgainAfterARetry()
+        {
+            using (var s = new Session())
+            {
+                var app = AppController.Instance;
+                Assert.Contains("coins: 4900", s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint"));
+                Assert.Contains("Tracker: player.useHint {level=1, currentTotalStar=0, hintAmountSpendCoin=100, hintOrder=1}", s.Output);
+                Assert.Equal(new Vector3(2, 1, 0), Hints().Single().transform.position);
+
+                s.Do("tap MainFlowView.Hint", "tap MainFlowView.Retry", "tap MainFlowView.Hint");
+                Assert.Equal(4900, app.Coins);
+                Assert.True(DrawController.Instance.IsHintShown);
+                Assert.Single(Hints());
+                Assert.False(GameController.showHintOnRetry);
+            }
+        }
+
+        [Fact]
+        public void HintInStockIsSpentBeforeCoins()
+        {
+            using (var s = new Session())
+            {
+                AppController.Instance.AddHints(1, "test");
+                s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint");
+                Assert.Equal(0, AppController.Instance.Hints);
+                Assert.Equal(5000, AppController.Instance.Coins);
+                Assert.DoesNotContain("player.useHint", s.Output);
+                Assert.Single(Hints());
+            }
+        }
+
+        [Fact]
+        public void TooFewCoinsOffersTheShopOrAVideoThatShowsTheHint()
+        {
+            using (var s = new Session())
+            {
+                AppController.Instance.AddCoins(-4950, "test");
+                Assert.Contains("NotEnoughCoins", s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint"));
+                Assert.DoesNotContain("NotEnoughCoins", s.Do("tap NotEnoughCoinsController.Back"));
+                Assert.Empty(Hints());
+
+                Assert.Contains("Shop", s.Do("tap MainFlowView.Hint", "tap NotEnoughCoinsController.GotoShop"));
+                s.Do("tap ShopController.Back");
+                Assert.Equal(new[] { "Main", "Game", "NotEnoughCoins" }, Host.LoadedScenes);
+
+                Assert.DoesNotContain("NotEnoughCoins", s.Do("tap NotEnoughCoinsController.WatchVideo"));
+                Assert.True(DrawController.Instance.IsHintShown);
+                Assert.Single(Hints());
+                Assert.Equal(50, AppController.Instance.Coins);
+                Assert.DoesNotContain("player.useHint", s.Output);
+            }
+        }
+
+        /// <summary>A 10-unit stroke leaves a third of the ink: 1 star, and the offer of all 3 for a video.</summary>
+        [Theory]
+        [InlineData("WatchVideo", 3)]
+        [InlineData("Back", 1)]
+        public void CompleteStarsOfferRecordsThreeStarsAfterTheVideo(string button, int stars)
+        {
+            using (var s = new Session())
+            {
+                var screen = s.Do("tap MainController.LoadGame", "touch 40 1100", "drag 1040 1100", "release", "wait 5");
+                Assert.Contains("CompleteStars", screen);
+                Assert.Equal(1, AppController.Instance.GetLevelStars("main", 1));
+
+                Assert.DoesNotContain("CompleteStars", s.Do("tap CompleteStarsController." + button));
+                Assert.Equal(stars, AppController.Instance.GetLevelStars("main", 1));
+                Assert.Equal(stars, AppController.Instance.CurrentStars);
+            }
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Water.Flows;
+using Water.Flows.Views;
+using Xunit;
+
+namespace Water.Tests
+{
+    /// <summary>Issue 5: playing a main level (win, lose, retry, next, home) and the precise class.</summary>
+    public class PlayTests
+    {
+        /// <summary>A 2-unit stroke under level 1's pipe: it starts the simulation and leaves 13 of 15 ink.</summary>
+        private static readonly string[] ShortStroke = { "touch 400 1100", "drag 500 1100", "drag 600 1100", "release" };
+
+        private static Line[] Lines()
+        {
+            return Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Line>()).Where(l => l != null).ToArray();
+        }
+
+        [Fact]
+        public void WinStoresStarsChoosesTheNextLevelAndSavesThePreview()
+        {
+            using (var s = new Session())
+            {
+                var app = AppController.Instance;
+                s.Do("tap MainController.LoadGame", "wait 3", "tap MainFlowView.Retry");
+                s.Do(ShortStroke);
+                var line = Lines().Single();
+                Assert.Equal(3, line.lineRenderer.positionCount);
+                Assert.Equal(2, line.colliders.Count);
+                Assert.Equal(13f, DrawController.Instance.InkLeft, 3);
+                Assert.True(LevelController.Instance.IsSimulated);
+
+                Assert.Contains("starsText: 3/3 STARS", s.Do("wait 4"));
+                Assert.Equal(3, app.GetLevelStars("main", 1));
+                Assert.Equal(3, app.CurrentStars);
+                Assert.Equal(2, app.CurrentLevel);
+                Assert.Contains("Tracker: unlockLevel.1 ", s.Output);
+                Assert.True(File.Exists(Path.Combine(s.Folder, "thumbs_1.png")));
+
+                // The attempt before the retry (3 s and more) counts in the playtime the win logs, in minutes.
+                var playtime = Regex.Match(s.Output, @"player\.successLevel .*playtimeToSuccess=([\d.]+)").Groups[1].Value;
+                Assert.True(double.Parse(playtime, CultureInfo.InvariantCulture) >= 0.05, playtime);
+                Assert.Equal(0f, app.IncrementLevelPlaytime("main", 1, 0));
+
+                Assert.Contains("levelText: LEVEL 2", s.Do("tap MainFlowView.Next"));
+                Assert.Contains("levelText: LEVEL 2", s.Do("tap MainFlowView.Home"));
+                Assert.DoesNotContain("Game", Host.LoadedScenes);
+            }
+        }
+
+        [Fact]
+        public void TimeoutLogsTheFailureAndReloadsTheSameLevelWhilePlaytimeAddsUp()
+        {
+            using (var s = new Session())
+            {
+                var app = AppController.Instance;
+                app.ChooseLevel(11);
+                s.Do("tap MainController.LoadGame");
+                s.Do(ShortStroke);
+                s.Do("wait 1", "tap MainFlowView.Retry");
+                Assert.Empty(Lines());
+                Assert.False(LevelController.Instance.IsSimulated);
+                var afterRetry = app.IncrementLevelPlaytime("main", 11, 0);
+                Assert.True(afterRetry >= 1f, afterRetry.ToString());
+
+                var game = GameController.Instance;
+                s.Do(ShortStroke);
+                s.Do("wait 4.5");
+                Assert.DoesNotContain("player.failLevel", s.Output);
+                s.Do("wait 1");
+                Assert.Contains("Tracker: player.failLevel {level=11, currentTotalStar=0, levelFail=11, failOrder=1}", s.Output);
+                Assert.NotSame(game, GameController.Instance);
+                Assert.Equal(11, GameController.Instance.CurrentLevel);
+                Assert.False(LevelController.Instance.IsSimulated);
+                var afterTimeout = app.IncrementLevelPlaytime("main", 11, 0);
+                Assert.True(afterTimeout >= afterRetry + 5f, afterTimeout.ToString());
+
+                Assert.Contains("levelText: LEVEL 11", s.Do("wait 1", "tap MainFlowView.Home"));
+                Assert.True(app.IncrementLevelPlaytime("main", 11, 0) > afterTimeout);
+            }
+        }
+
+        /// <summary>There is no menu entry for the precise class: the game info is set and Game loaded over the hidden menu.</summary>
+        [Fact]
+        public void PreciseLevelCompletesWhenItsGlassIsFull()
+        {
+            using (var s = new Session())
+            {
+                GameController.SetGameInfo("precise", 1);
+                MainController.Instance.SetMainUIEnabled(false);
+                SceneManager.LoadScene("Game", LoadSceneMode.Additive);
+                Assert.Contains("levelText: LEVEL 1", s.Do("screen"));
+                Assert.IsType<PreciseFlow>(LevelController.Instance.Flow);
+                Assert.IsType<MainFlowView>(GameController.Instance.View);
+
+                s.Do(ShortStroke);
+                s.Do("wait 5");
+                Assert.True(GameController.Instance.IsCompleted);
+                Assert.Equal(3, AppController.Instance.GetLevelStars("precise", 1));
+            }
+        }
+
+        /// <summary>Stars from the ink left of 15: above two thirds 3, above one third 2, else 1 (exactly a third left is 1).</summary>
+        [Theory]
+        [InlineData(440, 640, 3)]
+        [InlineData(290, 790, 2)]
+        [InlineData(40, 1040, 1)]
+        public void StarsFollowTheInkLeft(int fromX, int toX, int stars)
+        {
+            using (var s = new Session())
+            {
+                s.Do("tap MainController.LoadGame", "touch " + fromX + " 1100", "drag " + toX + " 1100", "release", "wait 5");
+                Assert.Equal(stars, AppController.Instance.GetLevelStars("main", 1));
+                Assert.Equal(stars, AppController.Instance.CurrentStars);
+            }
+        }
+
+        [Fact]
+        public void StrokeIsRefusedInsideADisabledZoneAndWithNoInkLeft()
+        {
+            using (var s = new Session())
+            {
+                AppController.Instance.ChooseLevel(3);
+                s.Do("tap MainController.LoadGame", "touch 540 1560", "drag 700 1560", "drag 900 1300", "release");
+                Assert.Empty(Lines());
+                Assert.False(LevelController.Instance.IsSimulated);
+                Assert.Equal(15f, DrawController.Instance.InkLeft);
+
+                // 10 + 6 units asked, 15 given: the stroke is cut where the ink runs out.
+                s.Do("touch 40 1100", "drag 1040 1100", "drag 1040 500", "release");
+                Assert.Equal(0f, DrawController.Instance.InkLeft);
+                Assert.Equal(-3.6f, Lines().Single().lineRenderer.GetPosition(2).y, 3);
+                s.Do("touch 40 900", "drag 500 900", "release");
+                Assert.Single(Lines());
+            }
+        }
+    }
+}
