@@ -50,7 +50,6 @@ namespace Five
 
         public static int GetInt(string key) { return Get(key, 0); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static int AddInt(string key, int amount) { var value = GetInt(key) + amount; Set(key, value); return value; }
 
         public static float GetFloat(string key) { return Get(key, 0f); }
         public static void SetFloat(string key, float value) { Set(key, value); }

@@ -219,11 +219,6 @@ namespace UnityEngine
         {
             if (routine != null) routine.done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Host.coroutines) if (c.owner == this) c.done = true;
-        }
     }
 
     public class YieldInstruction { }

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 9.6f;
         public RenderTexture targetTexture;
 
@@ -121,7 +120,6 @@ namespace UnityEngine
         private Vector3[] positions = new Vector3[0];
 
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 0.15f, endWidth = 0.15f;
         public string sortingLayerName = "Default";
 
         public int positionCount

@@ -31,7 +31,6 @@ namespace UnityEngine.UI
 
     public class Slider : MonoBehaviour
     {
-        public float minValue;
         public float maxValue = 1f;
         public float value;
     }
