@@ -28,8 +28,7 @@ namespace Water.Flows {
 		}
 
 		/// <summary>
-		/// The view of this set is in the first commit and does not log the start of a level, so the
-		/// flow does it for it.
+		/// The view of this set does not log the start of a level, so the flow does it for it.
 		/// </summary>
 		public override void OnReady() {
 			for (int i = 0; i < bulbs.Count; i++) {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Water.Tests
 {
-    /// <summary>Issue 6: hints, the not-enough-coins popup and the complete-stars offer, in main level 1.</summary>
+    /// <summary>Hints, the not-enough-coins popup and the complete-stars offer, in main level 1.</summary>
     public class HintTests
     {
         private static Hint[] Hints()

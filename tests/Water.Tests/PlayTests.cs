@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Water.Tests
 {
-    /// <summary>Issue 5: playing a main level (win, lose, retry, next, home) and the precise class.</summary>
+    /// <summary>Playing a main level (win, lose, retry, next, home) and the precise class.</summary>
     public class PlayTests
     {
         /// <summary>A 2-unit stroke under level 1's pipe: it starts the simulation and leaves 13 of 15 ink.</summary>
