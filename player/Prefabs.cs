@@ -74,7 +74,7 @@ namespace Water.Player
         /// <summary>
         /// A level piece: its component, a body where it moves (falling pieces sleep until the simulation starts,
         /// pinned ones are held), a circle or box collider, and what the editor's Reset would wire. The pinwheel has
-        /// two crossed blades and its hinge (PinwheelHinge); the glass comes to rest where it lands (GlassRest).
+        /// two crossed blades and its hinge (PinwheelHinge); the glass and the falling pieces come to rest where they land (RestOnLanding).
         /// </summary>
         private static Object Piece(Type type)
         {
@@ -94,7 +94,7 @@ namespace Water.Player
                 go.AddComponent<SpriteRenderer>();
                 Collider2D collider = name.Contains("Ball") ? go.AddComponent<CircleCollider2D>() : (Collider2D)go.AddComponent<BoxCollider2D>();
                 collider.isTrigger = name == "DisabledZone1";
-                if (Dynamic.Contains(name)) go.AddComponent<SleepStart>();
+                if (Dynamic.Contains(name)) go.AddComponent<SleepStart>().gameObject.AddComponent<RestOnLanding>();
                 else if (Pinned.Any(name.StartsWith) || name == "Glass") go.AddComponent<Rigidbody2D>().isKinematic = true;
                 if (name.StartsWith("PinBoard")) go.AddComponent<FixedJoint2D>();
             }
@@ -104,7 +104,7 @@ namespace Water.Player
             {
                 ((BoxCollider2D)go.GetComponent<Collider2D>()).size = new Vector2(1.2f, 1.6f);
                 go.AddComponent<FlipGlass>();
-                go.AddComponent<GlassRest>();
+                go.AddComponent<RestOnLanding>();
                 for (var i = 0; i < 3; i++)
                 {
                     var trigger = Build.Object("trigger" + i, go.transform).AddComponent<CircleCollider2D>();
@@ -124,11 +124,8 @@ namespace Water.Player
             var item = (Item)go.AddComponent(type);
             var reset = type.GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic);
             if (reset != null) reset.Invoke(item, null);
-            foreach (var f in new[] { "rb" })
-            {
-                var field = type.GetField(f);
-                if (field != null && field.GetValue(item) == null) field.SetValue(item, go.GetComponentInChildren<Rigidbody2D>(true));
-            }
+            var rb = type.GetField("rb");
+            if (rb != null && rb.GetValue(item) == null) rb.SetValue(item, go.GetComponentInChildren<Rigidbody2D>(true));
 
             if (item is Glass glass) glass.waterLayerMask = 1 << WaterLayer;
             if (item is Turbine1 turbine) turbine.data = new Turbine1.Data(0);
@@ -142,8 +139,16 @@ namespace Water.Player
         /// </summary>
         private static Object View<T>(string levelClass) where T : BaseFlowView
         {
-            var view = Build.Fill(Build.Ui("View " + levelClass).gameObject.AddComponent<T>());
-            if (view is MainFlowView main) main.tutorialChallenges.gameObject.SetActive(false);
+            var view = Build.Ui("View " + levelClass).gameObject.AddComponent<T>();
+            if (view is MainFlowView main)
+            {
+                var tutorial = Build.Ui("tutorialChallenges", view.transform).gameObject;
+                main.tutorialChallenges = tutorial.AddComponent<TutorialChallengesController>();
+                main.tutorialChallenges.tutorialController = tutorial.AddComponent<TutorialController>();
+                tutorial.SetActive(false);
+            }
+
+            Build.Fill(view);
             if (view is DontDropFlowView dontDrop)
             {
                 dontDrop.rewardText.transform.SetParent(dontDrop.panelResult, false);

@@ -11,7 +11,7 @@ namespace Water.Player
         public static int Main(string[] args)
         {
             var folder = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("WATER_DATA") ?? "data";
-            Game.Start(folder);
+            Game.Start(folder, Environment.TickCount);
             Console.WriteLine(Commands.Screen());
             string line;
             while (!UnityEngine.Host.QuitRequested && (line = Console.ReadLine()) != null)

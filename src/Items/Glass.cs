@@ -94,7 +94,7 @@ namespace Water.Items
 
 			// Smiles only when every trigger holds water. A glass with no triggers smiles on its
 			// first frame. Level data can hand the smile over to other code, which then calls
-			// ForceSmile itself; the fill is still tracked for it.
+			// ForceSmile itself.
 			if (!this.data.manualSmile && this.statusDict.Count >= this.triggers.Length)
 			{
 				this.ForceSmile();

@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         public LayerMask layerMask;
         public bool useLayerMask;
-        public bool useTriggers;
     }
 
     public struct ContactPoint2D
@@ -49,7 +48,6 @@ namespace UnityEngine
     public sealed class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
         public GameObject gameObject { get { return collider.gameObject; } }
         public ContactPoint2D[] contacts;
     }
@@ -86,7 +84,7 @@ namespace UnityEngine
             var count = 0;
             foreach (var other in Physics2D.Colliders())
             {
-                if (other == this || other.isTrigger && !filter.useTriggers) continue;
+                if (other == this || other.isTrigger) continue;
                 if (filter.useLayerMask && (filter.layerMask.value & (1 << other.gameObject.layer)) == 0) continue;
                 if (!Physics2D.Overlap(this, other)) continue;
                 if (count < results.Length) results[count] = other;
@@ -144,7 +142,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0, -9.81f);
+        private static readonly Vector2 gravity = new Vector2(0, -9.81f);
 
         internal static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
@@ -200,7 +198,7 @@ namespace UnityEngine
         private static void Notify(Collider2D self, Collider2D other, string message, Vector2 point)
         {
             if (!self.gameObject.activeInHierarchy) return;
-            var collision = new Collision2D { collider = other, otherCollider = self, contacts = new[] { new ContactPoint2D { point = point } } };
+            var collision = new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { point = point } } };
             foreach (var b in self.GetComponents<MonoBehaviour>())
             {
                 if (b.live && !b.pendingDestroy) Host.Send(b, message, collision);

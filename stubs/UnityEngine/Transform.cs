@@ -16,7 +16,7 @@ namespace UnityEngine
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
         public int childCount { get { return children.Count; } }
-        public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
+        internal Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
         public Vector3 position
@@ -38,9 +38,9 @@ namespace UnityEngine
             get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
         }
 
-        public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+        internal Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var s = lossyScale;
             var local = Quaternion.Inverse(rotation) * (p - position);
@@ -88,7 +88,7 @@ namespace UnityEngine
     /// <summary>A UI rectangle: anchoredPosition is its local position, its rect is sizeDelta around the pivot.</summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100, 100);
+        internal Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition

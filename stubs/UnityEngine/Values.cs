@@ -155,7 +155,6 @@ namespace UnityEngine
 
         public Vector2 size { get { return new Vector2(width, height); } }
         public Vector2 min { get { return new Vector2(x, y); } }
-        public Vector2 max { get { return new Vector2(x + width, y + height); } }
     }
 
     public struct Bounds
@@ -164,9 +163,8 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
+        public Vector3 min { get { return center - size * 0.5f; } }
+        private Vector3 max { get { return center + size * 0.5f; } }
 
         public void Encapsulate(Vector3 p)
         {
