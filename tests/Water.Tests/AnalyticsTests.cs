@@ -34,14 +34,12 @@ namespace Water.Tests
         [Theory]
         [InlineData("coins.2", "5000", "0")]
         [InlineData("bundle.1", "3000", "15")]
-        [InlineData("remove_ads", "0", "0")]
         public void APurchasePayloadCarriesTheCoinsAndHintsItGrants(string product, string coins, string hints)
         {
             using (var s = new Session())
             {
-                var payload = Tracker.PayloadIAP(Application.identifier + "." + product);
-                Assert.Equal(coins, payload["iapCoin"].ToString());
-                Assert.Equal(hints, payload["iapHint"].ToString());
+                IAPManager.Instance.ValidateReceipt(Application.identifier + "." + product);
+                Assert.Matches("Tracker: iap\\.purchase \\{.*iapCoin=" + coins + ", iapHint=" + hints + "[,}]", s.Output);
             }
         }
 

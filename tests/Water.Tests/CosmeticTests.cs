@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -91,14 +92,16 @@ namespace Water.Tests
         {
             using (var s = new Session())
             {
-                Cosmetics.UnlockItemLimited(Cosmetics.Type.Glass, "glass-3", 2);
+                // Real time is needed: the row's countdown reads DateTime.UtcNow in whole seconds, so start just past a second.
+                Thread.Sleep(1000 - DateTime.UtcNow.Millisecond);
+                Cosmetics.UnlockItemLimited(Cosmetics.Type.Glass, "glass-3", 1);
                 var screen = s.Do("tap MainController.GotoCosmetic", "tap CosmeticGlassItem.OnClick glass-3");
                 Assert.Equal("UNLOCKED LOCKED EQUIPPED LOCKED", States(screen, "glass"));
-                Assert.Matches("panelTimerText: [12]s", screen);
+                Assert.Contains("panelTimerText: 1s", screen);
                 Assert.Equal("Cosmetics/Glasses/glass-3", MainController.Instance.glass.glass.sprite.name);
 
                 var clock = Stopwatch.StartNew();
-                while (screen.Contains("panelTimerText") && clock.ElapsedMilliseconds < 4000)
+                while (screen.Contains("panelTimerText") && clock.ElapsedMilliseconds < 3000)
                 {
                     Thread.Sleep(100);
                     screen = s.Do("wait 0.02");

@@ -19,8 +19,9 @@ namespace Water.Tests
             using (var s = new Session())
             {
                 var screen = s.Do("tap MainController.ChooseLevels");
-                Assert.Contains("starText: 0/33", screen);
-                Assert.Contains("levelText: 1-10\n  starText: 0/30\n  levelText: 11-20\n  starText: 0/30\n  starNeededText: 24\n  locked: LOCKED", screen);
+                Assert.Contains("starText: 0/93", screen);
+                Assert.Contains("levelText: 1-31\n  levelText: 1-10\n  starText: 0/30\n  levelText: 11-20\n  starText: 0/30\n  starNeededText: 24\n  locked: LOCKED\n"
+                    + "  levelText: 21-30\n  starText: 0/30\n  starNeededText: 48\n  locked: LOCKED\n  levelText: 31-40\n  starText: 0/30\n  starNeededText: 72\n  locked: LOCKED", screen);
 
                 s.Do("tap LevelsCategoryItem.OnClick 2");
                 Assert.Contains("Popup: Locked: Collect 24 stars to unlock more levels.", s.Output);
@@ -35,7 +36,7 @@ namespace Water.Tests
 
                 s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3");
                 s.Do("tap MainFlowView.Home", "tap MainController.ChooseLevels");
-                Assert.Contains("starText: 3/33", s.Do("screen"));
+                Assert.Contains("starText: 3/93", s.Do("screen"));
                 screen = s.Do("tap LevelsCategoryItem.OnClick 1");
                 Assert.Contains("levelStarText: 3/30", screen);
                 Assert.Contains("levelCompletedText: 1/10", screen);
@@ -58,8 +59,8 @@ namespace Water.Tests
             {
                 for (var level = 1; level <= 8; level++) AppController.Instance.CompleteLevel(level, 3, 1);
                 var screen = s.Do("tap MainController.ChooseLevels");
-                Assert.Contains("starText: 24/33", screen);
-                Assert.DoesNotContain("LOCKED", screen);
+                Assert.Contains("starText: 24/93", screen);
+                Assert.Contains("levelText: 11-20\n  starText: 0/30\n  levelText: 21-30", screen);
 
                 screen = s.Do("tap LevelsCategoryItem.OnClick 2");
                 Assert.Contains("levelText: LEVEL 11-20", screen);

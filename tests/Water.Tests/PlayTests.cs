@@ -59,13 +59,13 @@ namespace Water.Tests
             using (var s = new Session())
             {
                 var app = AppController.Instance;
-                app.ChooseLevel(11);
+                app.ChooseLevel(31);
                 s.Do("tap MainController.LoadGame");
                 s.Do(ShortStroke);
                 s.Do("wait 1", "tap MainFlowView.Retry");
                 Assert.Empty(Lines());
                 Assert.False(LevelController.Instance.IsSimulated);
-                var afterRetry = app.IncrementLevelPlaytime("main", 11, 0);
+                var afterRetry = app.IncrementLevelPlaytime("main", 31, 0);
                 Assert.True(afterRetry >= 1f, afterRetry.ToString());
 
                 var game = GameController.Instance;
@@ -73,15 +73,15 @@ namespace Water.Tests
                 s.Do("wait 4.5");
                 Assert.DoesNotContain("player.failLevel", s.Output);
                 s.Do("wait 1");
-                Assert.Contains("Tracker: player.failLevel {level=11, currentTotalStar=0, levelFail=11, failOrder=1}", s.Output);
+                Assert.Contains("Tracker: player.failLevel {level=31, currentTotalStar=0, levelFail=31, failOrder=1}", s.Output);
                 Assert.NotSame(game, GameController.Instance);
-                Assert.Equal(11, GameController.Instance.CurrentLevel);
+                Assert.Equal(31, GameController.Instance.CurrentLevel);
                 Assert.False(LevelController.Instance.IsSimulated);
-                var afterTimeout = app.IncrementLevelPlaytime("main", 11, 0);
+                var afterTimeout = app.IncrementLevelPlaytime("main", 31, 0);
                 Assert.True(afterTimeout >= afterRetry + 5f, afterTimeout.ToString());
 
-                Assert.Contains("levelText: LEVEL 11", s.Do("wait 1", "tap MainFlowView.Home"));
-                Assert.True(app.IncrementLevelPlaytime("main", 11, 0) > afterTimeout);
+                Assert.Contains("levelText: LEVEL 31", s.Do("wait 1", "tap MainFlowView.Home"));
+                Assert.True(app.IncrementLevelPlaytime("main", 31, 0) > afterTimeout);
             }
         }
 
