@@ -68,7 +68,7 @@ namespace Water.Player
             return line;
         }
 
-        private static readonly string[] Dynamic = { "Ball1", "Ball2", "Triangle1" };
+        private static readonly string[] Dynamic = { "Ball1", "Ball2", "Board", "Triangle1" };
         private static readonly string[] Pinned = { "PinBoard1", "PinShape", "PinwheelPower1" };
 
         /// <summary>

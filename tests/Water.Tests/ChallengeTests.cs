@@ -25,7 +25,7 @@ namespace Water.Tests
                 Assert.DoesNotContain("COMPLETED", screen);
                 Assert.Contains("levelText: 1/3", s.Do("tap ChallengesController.PlayDontDropMe"));
                 Assert.Equal(1, Starts(s, "dont_drop"));
-                s.Do(Stroke);
+                s.Do("touch 390 700", "drag 540 700", "drag 690 700", "release");
                 Assert.Contains("rewardText: 5", s.Do("wait 5.5"));
                 s.Do("tap DontDropFlowView.Claim", "wait 2");
                 Assert.Equal(5005, AppController.Instance.Coins);
