@@ -7,11 +7,6 @@ namespace Water.Tests
     /// <summary>Hints, the not-enough-coins popup and the complete-stars offer, in main level 1.</summary>
     public class HintTests
     {
-        private static Hint[] Hints()
-        {
-            return Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Hint>()).Where(h => h != null).ToArray();
-        }
-
         [Fact]
         public void HintIsPaidOnceWithCoinsAndShownAgainAfterARetry()
         {
@@ -20,12 +15,12 @@ namespace Water.Tests
                 var app = AppController.Instance;
                 Assert.Contains("coins: 4900", s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint"));
                 Assert.Contains("Tracker: player.useHint {level=1, currentTotalStar=0, hintAmountSpendCoin=100, hintOrder=1}", s.Output);
-                Assert.Equal(new Vector3(2, 1, 0), Hints().Single().transform.position);
+                Assert.Equal(new Vector3(2, 1, 0), Session.Live<Hint>().Single().transform.position);
 
                 s.Do("tap MainFlowView.Hint", "tap MainFlowView.Retry", "tap MainFlowView.Hint");
                 Assert.Equal(4900, app.Coins);
                 Assert.True(DrawController.Instance.IsHintShown);
-                Assert.Single(Hints());
+                Assert.Single(Session.Live<Hint>());
                 Assert.False(GameController.showHintOnRetry);
             }
         }
@@ -40,7 +35,7 @@ namespace Water.Tests
                 Assert.Equal(0, AppController.Instance.Hints);
                 Assert.Equal(5000, AppController.Instance.Coins);
                 Assert.DoesNotContain("player.useHint", s.Output);
-                Assert.Single(Hints());
+                Assert.Single(Session.Live<Hint>());
             }
         }
 
@@ -52,7 +47,7 @@ namespace Water.Tests
                 AppController.Instance.AddCoins(-4950, "test");
                 Assert.Contains("NotEnoughCoins", s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint"));
                 Assert.DoesNotContain("NotEnoughCoins", s.Do("tap NotEnoughCoinsController.Back"));
-                Assert.Empty(Hints());
+                Assert.Empty(Session.Live<Hint>());
 
                 Assert.Contains("Shop", s.Do("tap MainFlowView.Hint", "tap NotEnoughCoinsController.GotoShop"));
                 s.Do("tap ShopController.Back");
@@ -60,7 +55,7 @@ namespace Water.Tests
 
                 Assert.DoesNotContain("NotEnoughCoins", s.Do("tap NotEnoughCoinsController.WatchVideo"));
                 Assert.True(DrawController.Instance.IsHintShown);
-                Assert.Single(Hints());
+                Assert.Single(Session.Live<Hint>());
                 Assert.Equal(50, AppController.Instance.Coins);
                 Assert.DoesNotContain("player.useHint", s.Output);
             }

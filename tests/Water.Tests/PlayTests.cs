@@ -16,11 +16,6 @@ namespace Water.Tests
         /// <summary>A 2-unit stroke under level 1's pipe: it starts the simulation and leaves 13 of 15 ink.</summary>
         private static readonly string[] ShortStroke = { "touch 400 1100", "drag 500 1100", "drag 600 1100", "release" };
 
-        private static Line[] Lines()
-        {
-            return Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Line>()).Where(l => l != null).ToArray();
-        }
-
         [Fact]
         public void WinStoresStarsChoosesTheNextLevelAndSavesThePreview()
         {
@@ -29,7 +24,7 @@ namespace Water.Tests
                 var app = AppController.Instance;
                 s.Do("tap MainController.LoadGame", "wait 3", "tap MainFlowView.Retry");
                 s.Do(ShortStroke);
-                var line = Lines().Single();
+                var line = Session.Live<Line>().Single();
                 Assert.Equal(3, line.lineRenderer.positionCount);
                 Assert.Equal(2, line.colliders.Count);
                 Assert.Equal(13f, DrawController.Instance.InkLeft, 3);
@@ -63,7 +58,7 @@ namespace Water.Tests
                 s.Do("tap MainController.LoadGame");
                 s.Do(ShortStroke);
                 s.Do("wait 1", "tap MainFlowView.Retry");
-                Assert.Empty(Lines());
+                Assert.Empty(Session.Live<Line>());
                 Assert.False(LevelController.Instance.IsSimulated);
                 var afterRetry = app.IncrementLevelPlaytime("main", 31, 0);
                 Assert.True(afterRetry >= 1f, afterRetry.ToString());
@@ -127,16 +122,16 @@ namespace Water.Tests
             {
                 AppController.Instance.ChooseLevel(3);
                 s.Do("tap MainController.LoadGame", "touch 540 1560", "drag 700 1560", "drag 900 1300", "release");
-                Assert.Empty(Lines());
+                Assert.Empty(Session.Live<Line>());
                 Assert.False(LevelController.Instance.IsSimulated);
                 Assert.Equal(15f, DrawController.Instance.InkLeft);
 
                 // 10 + 6 units asked, 15 given: the stroke is cut where the ink runs out.
                 s.Do("touch 40 1100", "drag 1040 1100", "drag 1040 500", "release");
                 Assert.Equal(0f, DrawController.Instance.InkLeft);
-                Assert.Equal(-3.6f, Lines().Single().lineRenderer.GetPosition(2).y, 3);
+                Assert.Equal(-3.6f, Session.Live<Line>().Single().lineRenderer.GetPosition(2).y, 3);
                 s.Do("touch 40 900", "drag 500 900", "release");
-                Assert.Single(Lines());
+                Assert.Single(Session.Live<Line>());
             }
         }
     }

@@ -15,11 +15,6 @@ namespace Water.Tests
             SecurePrefs.SetInt(AppController.FreePrizeCycleIndexPrefsKey, 0);
         }
 
-        private static T Live<T>() where T : Component
-        {
-            return Host.LiveObjects.Select(o => o.GetComponent<T>()).Last(c => c != null);
-        }
-
         [Fact]
         public void AfterAWinTheWheelGrantsTheSliceItsFinalAnglePointsAt()
         {
@@ -36,7 +31,7 @@ namespace Water.Tests
                     long before = app.Coins, hintsBefore = app.Hints;
                     s.Do("tap GachaController.Spin", "wait 3");
                     // The wheel turns clockwise: the angle it has turned from zero picks the slice, counted from the end.
-                    var turned = Mathf.RoundToInt(360 - Live<GachaController>().wheel.eulerAngles.z) % 360;
+                    var turned = Mathf.RoundToInt(360 - Session.Live<GachaController>().Last().wheel.eulerAngles.z) % 360;
                     var slice = 6 - turned * 7 / 360;
                     Assert.Equal(before + coins[slice], app.Coins);
                     Assert.Equal(hintsBefore + hints[slice], app.Hints);
@@ -60,12 +55,12 @@ namespace Water.Tests
                 s.Do("tap GachaBallController.GetGacha", "wait 4");
                 long coins = app.Coins - 5000, hints = app.Hints;
                 Assert.Contains(coins + "/" + hints, new[] { "25/0", "50/0", "100/0", "150/0", "250/0", "0/1", "0/3" });
-                Assert.True(Live<GachaBallController>().buttonDoubleUp.gameObject.activeSelf);
+                Assert.True(Session.Live<GachaBallController>().Last().buttonDoubleUp.gameObject.activeSelf);
 
                 s.Do("tap GachaBallController.RollAgain", "wait 1");
                 Assert.Equal(5000 + 2 * coins, app.Coins);
                 Assert.Equal(2 * hints, app.Hints);
-                Assert.True(Live<GachaBallController>().buttonRollAgain.gameObject.activeSelf);
+                Assert.True(Session.Live<GachaBallController>().Last().buttonRollAgain.gameObject.activeSelf);
                 Assert.Contains("scenes: Main, Game\n", s.Do("tap GachaBallController.Skip"));
             }
         }

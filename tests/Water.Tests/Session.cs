@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Water.Player;
 using Xunit;
@@ -25,6 +26,12 @@ namespace Water.Tests
 
         /// <summary>Everything printed so far.</summary>
         public string Output { get { return output.ToString(); } }
+
+        /// <summary>The components of that type on the active objects, in the order they were made.</summary>
+        public static T[] Live<T>()
+        {
+            return Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
+        }
 
         /// <summary>Runs the commands and returns the last screen.</summary>
         public string Do(params string[] commands)
