@@ -34,7 +34,7 @@ namespace Water.Tests
                 Assert.Contains("levelText: 11-20", s.Do("tap LevelsController.BackToChapter"));
                 Assert.Contains("scenes: Main\n", s.Do("tap LevelsController.Home"));
 
-                s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3");
+                s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3", "tap GachaController.Skip");
                 s.Do("tap MainFlowView.Home", "tap MainController.ChooseLevels");
                 Assert.Contains("starText: 3/93", s.Do("screen"));
                 screen = s.Do("tap LevelsCategoryItem.OnClick 1");
@@ -47,7 +47,7 @@ namespace Water.Tests
                 Assert.Same(Resources.Load<Texture2D>(AppController.ThumbnailPath + "level_2"), Tile(2).previewImage.texture);
 
                 screen = s.Do("tap LevelsItem.OnClick 2");
-                Assert.Contains("scenes: Main, Gacha, Game", screen);
+                Assert.Contains("scenes: Main, Game", screen);
                 Assert.Contains("levelText: LEVEL 2", screen);
             }
         }
