@@ -41,8 +41,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0);

@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public enum TextureFormat { RGBA32 = 4 }
 
-    public enum FilterMode { Point, Bilinear }
+    public enum FilterMode { Point }
 
     public class Texture : Object
     {

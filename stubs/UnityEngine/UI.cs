@@ -15,7 +15,6 @@ namespace UnityEngine.UI
     public class RawImage : MonoBehaviour
     {
         public Texture texture;
-        public Color color = Color.white;
     }
 
     public class Button : MonoBehaviour
