@@ -4,6 +4,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Water.Player
@@ -35,6 +36,26 @@ namespace Water.Player
             t.text = text;
             return t;
         }
+
+        /// <summary>
+        /// Makes the object of the component a button whose onClick calls the handler and, as the scene files wire every
+        /// button, the click sound and punch on the button's own transform.
+        /// </summary>
+        public static Button OnClick(Component holder, UnityAction handler)
+        {
+            var button = holder.GetComponent<Button>() ?? holder.gameObject.AddComponent<Button>();
+            button.onClick.AddListener(handler);
+            button.onClick.AddListener(button.transform.Clicked);
+            return button;
+        }
+
+        /// <summary>A button of its own, named after its handler, on the panel or object that holds it.</summary>
+        public static Button Button(Transform parent, UnityAction handler)
+        {
+            return OnClick(Ui(handler.Method.Name, parent), handler);
+        }
+
+        private static void Clicked(this Transform button) { AppController.Instance.OnButtonExClicked(button); }
 
         /// <summary>Adds the component to a new object and fills its null references.</summary>
         public static T Component<T>(string name, Transform parent = null) where T : Component

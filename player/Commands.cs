@@ -8,6 +8,8 @@ using Albeza;
 using Five;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Water.Player
 {
@@ -22,22 +24,23 @@ namespace Water.Player
 
         private static int settleStart;
 
-        /// <summary>Runs one command line and returns what the screen shows after it.</summary>
+        /// <summary>Runs one command line and returns what the screen shows after it, or why it did nothing.</summary>
         public static string Execute(string line)
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             var result = string.Empty;
-            switch (words[0])
+            switch (words.FirstOrDefault())
             {
                 case "tap":
+                    if (words.Length < 2 || words[1].IndexOf('.') <= 0) return "usage: tap Type.Method [arg]";
                     result = InputEnabled() ? Tap(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null) : "input is disabled";
                     break;
                 case "touch":
                 case "drag":
+                    if (words.Length != 3 || !Number(words[1], out var x) || !Number(words[2], out var y)) return "usage: " + words[0] + " x y";
                     if (!InputEnabled()) return "input is disabled";
-                    var point = new Vector2(Number(words[1]), Number(words[2]));
-                    if (words[0] == "touch") UnityEngine.Input.Press(point);
-                    else UnityEngine.Input.Drag(point);
+                    if (words[0] == "touch") UnityEngine.Input.Press(new Vector2(x, y));
+                    else UnityEngine.Input.Drag(new Vector2(x, y));
                     Host.Step();
                     break;
                 case "release":
@@ -45,19 +48,21 @@ namespace Water.Player
                     Host.Step();
                     break;
                 case "key":
-                    UnityEngine.Input.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    if (words.Length != 2 || !Enum.TryParse<KeyCode>(words[1], out var key)) return "usage: key Escape";
+                    UnityEngine.Input.KeyUp(key);
                     Host.Step();
                     break;
                 case "popup":
                     result = MNPopup.Pick(string.Join(" ", words.Skip(1))) ? string.Empty : "no popup offers that";
                     break;
                 case "wait":
-                    Host.Run(Number(words[1]));
+                    if (words.Length != 2 || !Number(words[1], out var seconds)) return "usage: wait seconds";
+                    Host.Run(seconds);
                     break;
                 case "screen":
                     break;
                 default:
-                    return "unknown command: " + words[0];
+                    return "unknown command: " + line.Trim();
             }
 
             settleStart = Time.frameCount;
@@ -82,52 +87,62 @@ namespace Water.Player
 
         private static bool InputEnabled() { return AlbezaController.Instance == null || AlbezaController.Instance.IsInputEnabled; }
 
-        private static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+        private static bool Number(string s, out float value) { return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value); }
 
         /// <summary>
-        /// Calls the public handler on a live, active component of the type. With several, arg picks one by the
-        /// name of its object, by a public field that equals it, or by its 1-based position; else the newest one.
-        /// Otherwise arg is the handler's argument; for a component parameter, the name of the live object that has it.
+        /// Presses a button whose onClick calls the handler on a component of that type. With several, arg picks one by
+        /// the name of the handler's object or a public field of it that equals arg, else by its 1-based position among
+        /// those that can be pressed; else the newest. A hidden button, or one under a scene loaded after it came up,
+        /// is not pressed: the answer says why.
         /// </summary>
-        public static string Tap(string target, string arg)
+        private static string Tap(string target, string arg)
         {
             var dot = target.LastIndexOf('.');
             var typeName = target.Substring(0, dot);
             var methodName = target.Substring(dot + 1);
-            var live = Host.LiveObjects.Where(o => o.activeInHierarchy)
-                .SelectMany(o => o.GetComponents<MonoBehaviour>())
-                .Where(c => c.GetType().Name == typeName && c.enabled).ToList();
-            if (live.Count == 0) return "no active " + typeName;
-            var method = live[0].GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .Where(m => m.Name == methodName).OrderBy(m => m.GetParameters().Length).FirstOrDefault();
-            if (method == null) return typeName + " has no handler " + methodName;
-            var target2 = live[live.Count - 1];
-            object[] args = null;
-            if (method.GetParameters().Length == 1)
+            var buttons = Host.LiveObjects.SelectMany(o => o.GetComponents<Button>())
+                .Select(b => (button: b, handler: Handler(b.onClick, typeName, methodName))).Where(p => p.handler != null).ToList();
+            if (buttons.Count == 0) return "no button calls " + target;
+            if (arg != null)
             {
-                var type = method.GetParameters()[0].ParameterType;
-                args = new[] { typeof(Component).IsAssignableFrom(type)
-                    ? Host.LiveObjects.Where(o => o.activeInHierarchy && o.name == arg).Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null)
-                    : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture) };
-                if (args[0] == null) return "no active object " + arg + " with a " + type.Name;
-            }
-            else if (arg != null)
-            {
-                target2 = live.FirstOrDefault(c => c.name == arg || Fields(c).Contains(arg))
-                    ?? (int.TryParse(arg, out var n) && n >= 1 && n <= live.Count ? live[n - 1] : null);
-                if (target2 == null) return "no " + typeName + " matches " + arg;
+                var named = buttons.Where(p => p.handler.name == arg || Fields(p.handler).Contains(arg)).ToList();
+                var open = buttons.Where(p => Blocked(p.button) == null).ToList();
+                buttons = named.Count > 0 ? named : int.TryParse(arg, out var n) && n >= 1 && n <= open.Count ? open.GetRange(n - 1, 1) : null;
+                if (buttons == null) return "no " + typeName + " matches " + arg;
             }
 
+            var blocked = buttons.Select(p => Blocked(p.button)).ToList();
+            var pressed = blocked.LastIndexOf(null);
+            if (pressed < 0) return target + ": " + blocked.Last();
             try
             {
-                method.Invoke(target2, args);
+                buttons[pressed].button.onClick.Invoke();
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                UnityEngine.Debug.LogError(e.InnerException.ToString());
+                UnityEngine.Debug.LogError(e.ToString());
             }
 
             return string.Empty;
+        }
+
+        /// <summary>The component whose method of that name a listener of the event calls.</summary>
+        private static Component Handler(UnityEventBase onClick, string typeName, string methodName)
+        {
+            for (var i = 0; i < onClick.GetPersistentEventCount(); i++)
+            {
+                if (onClick.GetPersistentTarget(i) is Component c && c.GetType().Name == typeName && onClick.GetPersistentMethodName(i) == methodName) return c;
+            }
+
+            return null;
+        }
+
+        /// <summary>Why the button cannot be pressed, or null: hidden, or covered by a scene loaded after it came up (the hud draws over every scene).</summary>
+        private static string Blocked(Button button)
+        {
+            if (!button.gameObject.activeInHierarchy) return "its button is hidden";
+            var cover = button.transform.root.name == Scenes.Hud ? null : Host.ScenesLoadedAfter(button.gameObject).LastOrDefault();
+            return cover == null ? null : "the " + cover + " scene covers its button";
         }
 
         private static string[] Fields(Component c)

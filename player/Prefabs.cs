@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Five;
 using UnityEngine;
+using UnityEngine.Events;
 using Water.Flows.Views;
 using Water.Items;
 using Object = UnityEngine.Object;
@@ -135,7 +136,8 @@ namespace Water.Player
 
         /// <summary>
         /// The play view of a class: its texts and panels are blank placeholders named after their fields; the texts of
-        /// a challenge view's result and revive panels sit on those panels, so they show with them.
+        /// a challenge view's result and revive panels sit on those panels, so they show with them, and so do their
+        /// buttons. Retry, Home and Hint sit on the view; Next on the completion panel, where the view has one.
         /// </summary>
         private static Object View<T>(string levelClass) where T : BaseFlowView
         {
@@ -145,20 +147,29 @@ namespace Water.Player
                 var tutorial = Build.Ui("tutorialChallenges", view.transform).gameObject;
                 main.tutorialChallenges = tutorial.AddComponent<TutorialChallengesController>();
                 main.tutorialChallenges.tutorialController = tutorial.AddComponent<TutorialController>();
+                Build.Text(tutorial.transform, "tutorialChallenges", "Challenges unlocked: PlayChallenges or Skip");
+                Build.Button(tutorial.transform, main.tutorialChallenges.PlayChallenges);
+                Build.Button(tutorial.transform, main.tutorialChallenges.Skip);
                 tutorial.SetActive(false);
             }
 
             Build.Fill(view);
+            foreach (var handler in new UnityAction[] { view.Retry, view.Home, view.Hint }) Build.Button(view.transform, handler);
+            if (view is MainFlowView completed) Build.Button(completed.panelCompleted, view.Next);
             if (view is DontDropFlowView dontDrop)
             {
                 dontDrop.rewardText.transform.SetParent(dontDrop.panelResult, false);
                 dontDrop.rewardVideoText.transform.SetParent(dontDrop.panelResult, false);
+                foreach (var handler in new UnityAction[] { dontDrop.Claim, dontDrop.ClaimVideo, view.Next }) Build.Button(dontDrop.panelResult, handler);
             }
 
             if (view is FlipFlowView flip)
             {
                 flip.starsText.transform.SetParent(flip.panelCompleted, false);
                 flip.revivePriceText.transform.SetParent(flip.panelRevive, false);
+                Build.Button(flip.panelCompleted, view.Next);
+                Build.Button(flip.panelRevive, flip.Revive);
+                Build.Button(flip.panelRevive, flip.GiveUp);
             }
 
             return view;

@@ -14,6 +14,11 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
+        // The listeners that the host's builders add stand in for the calls that a scene file wires.
+        public int GetPersistentEventCount() { return listeners.Count; }
+        public Object GetPersistentTarget(int index) { return listeners[index].Target as Object; }
+        public string GetPersistentMethodName(int index) { return listeners[index].Method.Name; }
+
         /// <summary>A fresh event of the same type with the same listeners; one bound to a copied component is bound to its copy.</summary>
         internal object CopyFor(IDictionary<object, object> map)
         {

@@ -23,6 +23,7 @@ namespace UnityEngine
         {
             public string name;
             public bool loaded;
+            public int order;
         }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -61,6 +62,12 @@ namespace UnityEngine
 
         /// <summary>The names of the loaded scenes, in load order.</summary>
         public static IEnumerable<string> LoadedScenes { get { return scenes.Select(s => s.name); } }
+
+        /// <summary>The names of the loaded scenes that were loaded after the root of the object was made.</summary>
+        public static IEnumerable<string> ScenesLoadedAfter(GameObject go)
+        {
+            return scenes.Where(s => s.order > go.transform.root.gameObject.order).Select(s => s.name);
+        }
 
         /// <summary>Whether scene loads or unloads wait for the end of the frame.</summary>
         public static bool HasPendingSceneOperations { get { return sceneOps.Count > 0; } }
@@ -322,7 +329,7 @@ namespace UnityEngine
                 foreach (var old in scenes.ToList()) Unload(old.name);
             }
 
-            var s = new SceneData { name = name };
+            var s = new SceneData { name = name, order = NextOrder() };
             scenes.Add(s);
             building.Push(s);
             sceneBuilding = true;

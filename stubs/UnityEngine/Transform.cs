@@ -16,7 +16,7 @@ namespace UnityEngine
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
         public int childCount { get { return children.Count; } }
-        internal Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
+        public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
         public Vector3 position

@@ -52,12 +52,15 @@ namespace Water.Tests
                 s.Do(PlayLevel);
                 Assert.Equal(1, Count(s, "Ad: interstitial (Timer)"));
 
-                s.Do("tap GachaController.Spin", "wait 10", "tap GachaController.SpinAgain", "tap GachaController.Skip", "tap MainFlowView.Next");
+                s.Do("tap GachaController.Spin", "wait 10", "tap GachaController.SpinAgain");
                 Assert.Contains("Ad: rewarded (spin_again) watched", s.Output);
+                s.TakePrize();
+                s.Do("tap MainFlowView.Next");
                 s.Do(PlayLevel);
                 Assert.Contains("unlockLevel.2", s.Output);
                 Assert.Equal(1, Count(s, "Ad: interstitial"));
 
+                s.TakePrize();
                 s.Do("tap MainFlowView.Next", "wait 60");
                 s.Do(PlayLevel);
                 Assert.Equal(2, Count(s, "Ad: interstitial"));
@@ -73,10 +76,11 @@ namespace Water.Tests
         {
             using (var s = new Session())
             {
-                var button = MainController.Instance.buttonPlay;
-                s.Do("tap AppController.OnButtonExClicked buttonPlay");
+                s.Do("tap MainController.ShowSettings");
+                var button = Host.LiveObjects.Single(o => o.name == "ToggleMusic").transform;
+                s.Do("tap SettingsController.ToggleMusic");
                 Assert.NotEqual(Vector3.one, button.localScale);
-                s.Do("tap AppController.OnButtonExClicked buttonPlay", "wait 0.5");
+                s.Do("tap SettingsController.ToggleMusic", "wait 0.5");
                 Assert.Equal(Vector3.one, button.localScale);
             }
         }

@@ -15,10 +15,19 @@ namespace Water.Tests
             return Regex.Matches(s.Output, "player.playChallenges." + levelClass + " ").Count;
         }
 
+        /// <summary>A player who has won the first 30 levels with 3 stars, so that the challenges button shows.</summary>
+        private static Session Unlocked()
+        {
+            var s = new Session();
+            for (var level = 1; level <= 30; level++) AppController.Instance.CompleteLevel(level, 3, 1);
+            s.Restart();
+            return s;
+        }
+
         [Fact]
         public void KeepingTheBoardUpWinsTheRewardAndCountsOnTheChallengesScreen()
         {
-            using (var s = new Session())
+            using (var s = Unlocked())
             {
                 var screen = s.Do("tap MainController.ChooseChallenges");
                 Assert.Contains("dontDropText: 0/3", screen);
@@ -29,6 +38,7 @@ namespace Water.Tests
                 Assert.Contains("rewardText: 5", s.Do("wait 5.5"));
                 s.Do("tap DontDropFlowView.Claim", "wait 2");
                 Assert.Equal(5005, AppController.Instance.Coins);
+                s.TakePrize();
                 Assert.Contains("dontDropText: 1/3", s.Do("tap DontDropFlowView.Home", "tap MainController.ChooseChallenges"));
             }
         }
@@ -36,7 +46,7 @@ namespace Water.Tests
         [Fact]
         public void TurningThePinwheelLightsTheBulbAndCountsOnTheChallengesScreen()
         {
-            using (var s = new Session())
+            using (var s = Unlocked())
             {
                 s.Do("tap MainController.ChooseChallenges", "tap ChallengesController.PlayTurnMeOn");
                 Assert.Equal(1, Starts(s, "turn_on"));
@@ -47,6 +57,7 @@ namespace Water.Tests
                 Assert.True(bulb.faceHappy.activeSelf);
                 Assert.True(((TurnOnFlowView)GameController.Instance.View).powerBar.value >= 1f);
                 Assert.True(AppController.Instance.IsChallengeCompleted("turn_on"));
+                s.TakePrize();
                 Assert.Contains("turnOnText: 1/1", s.Do("tap TurnOnFlowView.Home", "tap MainController.ChooseChallenges"));
             }
         }
@@ -54,12 +65,13 @@ namespace Water.Tests
         [Fact]
         public void AStrokeOnceTheGlassIsFullWinsTheFlippyGlass()
         {
-            using (var s = new Session())
+            using (var s = Unlocked())
             {
                 s.Do("tap MainController.ChooseChallenges", "tap ChallengesController.PlayFlippyGlass", "wait 2");
                 Assert.Equal(1, Starts(s, "flip"));
                 s.Do(Stroke);
                 Assert.Equal(3, AppController.Instance.GetLevelStars("flip", 1));
+                s.TakePrize();
                 Assert.Contains("flipText: 3", s.Do("tap FlipFlowView.Home", "tap MainController.ChooseChallenges"));
             }
         }
@@ -67,7 +79,7 @@ namespace Water.Tests
         [Fact]
         public void ADroppedPieceFailsAndReloadsTheLevel()
         {
-            using (var s = new Session())
+            using (var s = Unlocked())
             {
                 AppController.Instance.ChooseLevel("dont_drop", 2);
                 s.Do("tap MainController.ChooseChallenges", "tap ChallengesController.PlayDontDropMe");
@@ -82,7 +94,7 @@ namespace Water.Tests
         [Fact]
         public void AHotTouchOffersAReviveThatGivingUpReloadsAndPayingContinues()
         {
-            using (var s = new Session())
+            using (var s = Unlocked())
             {
                 s.Do("tap MainController.ChooseChallenges", "tap ChallengesController.PlayFlippyGlass");
                 s.Do(Stroke);
@@ -110,13 +122,16 @@ namespace Water.Tests
                 RemoteVars.Add("ui", "challenge_min_level", 2);
                 s.Do("tap MainController.LoadGame");
                 s.Do(Stroke);
-                s.Do("wait 4");
-                Assert.True(((MainFlowView)GameController.Instance.View).tutorialChallenges.gameObject.activeSelf);
+                Assert.Contains("tutorialChallenges: Challenges unlocked: PlayChallenges or Skip", s.Do("wait 4"));
                 Assert.Contains(scenes, s.Do("tap TutorialChallengesController." + button));
                 Assert.True(SecurePrefs.GetBool(AppController.TutorialChallengesPrefsKey));
 
                 RemoteVars.Add("ui", "challenge_min_level", 3);
-                if (button == "Skip") s.Do("tap MainFlowView.Next");
+                if (button == "Skip")
+                {
+                    s.TakePrize();
+                    s.Do("tap MainFlowView.Next");
+                }
                 else s.Do("tap ChallengesController.Home", "tap MainController.LoadGame");
                 s.Do(Stroke);
                 s.Do("wait 4");

@@ -25,10 +25,8 @@ namespace Water.Tests
         [Fact]
         public void BuyingEquipsAndThemesTheWaterTheGlassesAndTheStrokesAndIsKept()
         {
-            string folder;
             using (var s = new Session())
             {
-                folder = s.Folder;
                 var screen = s.Do("tap MainController.GotoCosmetic");
                 Assert.Equal("EQUIPPED LOCKED LOCKED LOCKED", States(screen, "water"));
                 Assert.Equal("EQUIPPED LOCKED LOCKED LOCKED", States(screen, "glass"));
@@ -50,10 +48,8 @@ namespace Water.Tests
                 Assert.Equal(1000, AppController.Instance.Coins);
                 Assert.Contains("scenes: Main\n", s.Do("tap CosmeticController.Back"));
                 Assert.Equal(Cosmetics.GetWater("water-1").color, WaterCamera.Instance.output.color);
-            }
 
-            using (var s = new Session(folder))
-            {
+                s.Restart();
                 Assert.Equal("Cosmetics/Glasses/glass-2", MainController.Instance.glass.glass.sprite.name);
                 s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100");
                 Assert.Equal("Cosmetics/Faces/sad-2", LevelGlass().face.sprite.name);
@@ -61,7 +57,7 @@ namespace Water.Tests
                 var stroke = Host.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Line>()).First(l => l != null);
                 Assert.Equal(Cosmetics.GetPencil("pencil-2").inkColor, stroke.lineRenderer.startColor);
                 s.Do("release", "tap MainFlowView.Home");
-                var screen = s.Do("tap MainController.GotoCosmetic");
+                screen = s.Do("tap MainController.GotoCosmetic");
                 Assert.Contains("coins: 1000", screen);
                 Assert.Equal("UNLOCKED EQUIPPED LOCKED LOCKED", States(screen, "glass"));
                 Assert.Equal("EQUIPPED LOCKED UNLOCKED LOCKED", States(screen, "water"));

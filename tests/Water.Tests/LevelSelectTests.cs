@@ -34,7 +34,8 @@ namespace Water.Tests
                 Assert.Contains("levelText: 11-20", s.Do("tap LevelsController.BackToChapter"));
                 Assert.Contains("scenes: Main\n", s.Do("tap LevelsController.Home"));
 
-                s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3", "tap GachaController.Skip");
+                s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3");
+                s.TakePrize();
                 s.Do("tap MainFlowView.Home", "tap MainController.ChooseLevels");
                 Assert.Contains("starText: 3/93", s.Do("screen"));
                 screen = s.Do("tap LevelsCategoryItem.OnClick 1");

@@ -42,6 +42,7 @@ namespace Water.Tests
                 Assert.True(double.Parse(playtime, CultureInfo.InvariantCulture) >= 0.05, playtime);
                 Assert.Equal(0f, app.IncrementLevelPlaytime("main", 1, 0));
 
+                s.TakePrize();
                 Assert.Contains("levelText: LEVEL 2", s.Do("tap MainFlowView.Next"));
                 Assert.Contains("levelText: LEVEL 2", s.Do("tap MainFlowView.Home"));
                 Assert.DoesNotContain("Game", Host.LoadedScenes);

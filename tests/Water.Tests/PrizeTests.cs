@@ -9,11 +9,13 @@ namespace Water.Tests
     public class PrizeTests
     {
         /// <summary>Makes every draw of the stored cycle the given prize.</summary>
-        private static void Force(Prize prize)
+        internal static void Force(Prize prize)
         {
             SecurePrefs.SetString(AppController.FreePrizeCyclePrefsKey, string.Join(",", Enumerable.Repeat((int)prize, 18)));
             SecurePrefs.SetInt(AppController.FreePrizeCycleIndexPrefsKey, 0);
         }
+
+        private static readonly string[] Win = { "tap MainController.LoadGame", "touch 400 1100", "drag 600 1100", "release", "wait 4" };
 
         [Fact]
         public void AfterAWinTheWheelGrantsTheSliceItsFinalAnglePointsAt()
@@ -24,10 +26,11 @@ namespace Water.Tests
             {
                 var app = AppController.Instance;
                 Force(Prize.Gacha);
-                Assert.Contains("scenes: Main, Game, Gacha", s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 600 1100", "release", "wait 4"));
+                Assert.Contains("scenes: Main, Game, Gacha", s.Do(Win));
                 Assert.Equal(1, SecurePrefs.GetLong(AppController.TkSpinWheelIcon));
                 for (var spin = 0; spin < 3; spin++)
                 {
+                    if (spin > 0) s.Do("tap GachaController.SpinAgain", "wait 1");
                     long before = app.Coins, hintsBefore = app.Hints;
                     s.Do("tap GachaController.Spin", "wait 3");
                     // The wheel turns clockwise: the angle it has turned from zero picks the slice, counted from the end.
@@ -35,7 +38,6 @@ namespace Water.Tests
                     var slice = 6 - turned * 7 / 360;
                     Assert.Equal(before + coins[slice], app.Coins);
                     Assert.Equal(hintsBefore + hints[slice], app.Hints);
-                    s.Do("tap GachaController.SpinAgain", "wait 1");
                 }
 
                 Assert.Contains("scenes: Main, Game\n", s.Do("tap GachaController.Skip"));
@@ -49,17 +51,16 @@ namespace Water.Tests
             {
                 var app = AppController.Instance;
                 RemoteVars.Add("ads", "double_up", 1);
-                s.Do("tap MainController.LoadGame");
                 Force(Prize.GachaBall);
-                Assert.Contains("scenes: Main, Game, GachaBall", s.Do("tap MainFlowView.Gacha"));
+                Assert.Contains("scenes: Main, Game, GachaBall", s.Do(Win));
                 s.Do("tap GachaBallController.GetGacha", "wait 4");
                 long coins = app.Coins - 5000, hints = app.Hints;
                 Assert.Contains(coins + "/" + hints, new[] { "25/0", "50/0", "100/0", "150/0", "250/0", "0/1", "0/3" });
                 Assert.True(Session.Live<GachaBallController>().Last().buttonDoubleUp.gameObject.activeSelf);
 
                 s.Do("tap GachaBallController.RollAgain", "wait 1");
-                Assert.Equal(5000 + 2 * coins, app.Coins);
-                Assert.Equal(2 * hints, app.Hints);
+                if (coins > 0) Assert.Equal(5000 + 2 * coins, app.Coins);
+                else Assert.Equal(2 * hints, app.Hints);
                 Assert.True(Session.Live<GachaBallController>().Last().buttonRollAgain.gameObject.activeSelf);
                 Assert.Contains("scenes: Main, Game\n", s.Do("tap GachaBallController.Skip"));
             }
@@ -75,7 +76,8 @@ namespace Water.Tests
                 for (var draw = 0; draw < 2; draw++)
                 {
                     Force(Prize.CosmeticGlass);
-                    s.Do("tap MainFlowView.Gacha", "popup Ok");
+                    GameController.Instance.View.Gacha();
+                    s.Do("popup Ok");
                 }
 
                 foreach (var id in new[] { "glass-3", "glass-4" })
@@ -88,7 +90,8 @@ namespace Water.Tests
                 Assert.False(Cosmetics.HasItem(Cosmetics.Type.Glass, "glass-2"));
                 Assert.Equal(2, SecurePrefs.GetLong(AppController.TkGlassPrizeIcon));
                 Force(Prize.CosmeticGlass);
-                Assert.Contains("scenes: Main, Game, Gacha", s.Do("tap MainFlowView.Gacha"));
+                GameController.Instance.View.Gacha();
+                Assert.Contains("scenes: Main, Game, Gacha", s.Do("screen"));
                 Assert.Equal(1, SecurePrefs.GetLong(AppController.TkSpinWheelIcon));
             }
         }

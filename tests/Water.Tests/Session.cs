@@ -9,17 +9,16 @@ using Xunit;
 
 namespace Water.Tests
 {
-    /// <summary>A start of the game in its own data folder, driven by the player's commands, with what it prints.</summary>
+    /// <summary>A start of the game in a data folder of its own, driven by the player's commands, with what it prints.</summary>
     public sealed class Session : IDisposable
     {
         private readonly TextWriter console = Console.Out;
         private readonly StringWriter output = new StringWriter();
 
-        public readonly string Folder;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "water-" + Guid.NewGuid().ToString("N"));
 
-        public Session(string folder = null)
+        public Session()
         {
-            Folder = folder ?? Path.Combine(Path.GetTempPath(), "water-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(output);
             Game.Start(Folder);
         }
@@ -41,9 +40,25 @@ namespace Water.Tests
             return screen;
         }
 
+        /// <summary>Ends the game and starts it again on the same data folder.</summary>
+        public void Restart()
+        {
+            Assert.Empty(Host.Errors);
+            Game.Start(Folder);
+        }
+
+        /// <summary>Takes the free prize that a win hands out: spins the wheel or opens a ball and skips it, or answers the popup.</summary>
+        public void TakePrize()
+        {
+            if (Live<GachaController>().Any()) Do("tap GachaController.Spin", "wait 3", "tap GachaController.Skip");
+            else if (Live<GachaBallController>().Any()) Do("tap GachaBallController.GetGacha", "wait 4", "tap GachaBallController.Skip");
+            else Do("popup Ok");
+        }
+
         public void Dispose()
         {
             Console.SetOut(console);
+            Directory.Delete(Folder, true);
             Assert.Empty(Host.Errors);
         }
     }

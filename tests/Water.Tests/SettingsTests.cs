@@ -11,18 +11,14 @@ namespace Water.Tests
         [Fact]
         public void SoundTogglesFlipTheirLabelsAndAreKeptAfterARestart()
         {
-            string folder;
             using (var s = new Session())
             {
                 var screen = s.Do("tap MainController.ShowSettings", "tap SettingsController.ToggleMusic");
                 Assert.Contains("musicText: MUSIC : OFF\n  sfxText: SFX : ON\n  buttonPrivacy: PRIVACY", screen);
                 Assert.Contains("sfxText: SFX : OFF", s.Do("tap SettingsController.ToggleSFX"));
                 Assert.DoesNotContain("musicText", s.Do("tap SettingsController.Back"));
-                folder = s.Folder;
-            }
 
-            using (var s = new Session(folder))
-            {
+                s.Restart();
                 Assert.Contains("musicText: MUSIC : OFF\n  sfxText: SFX : OFF", s.Do("tap MainController.ShowSettings"));
                 Assert.True(AlbezaController.Instance.IsMuted && AlbezaController.Instance.IsSFXMuted);
             }
@@ -73,7 +69,7 @@ namespace Water.Tests
             using (var s = new Session())
             {
                 Assert.Contains("INTRO", s.Do("tap MainController.ShowGDPR"));
-                Assert.Contains("analytics: ON\n  ads: ON", s.Do("tap GDPRController.ShowSettings"));
+                Assert.Contains("analytics: ON\n  ads: ON", s.Do("tap GDPRController.ShowSettingsIntro", "tap GDPRController.ShowSettings"));
                 Assert.Contains("panelSad: SAD", s.Do("tap ToggleSetting.OnClick ads", "tap GDPRController.AcceptNewSettings"));
                 Assert.Equal("[screen] scenes: Main", s.Do("tap GDPRController.Understand").Split('\n')[0]);
                 var albeza = AlbezaController.Instance;

@@ -45,7 +45,7 @@ namespace Water.Tests
                 Assert.Equal(8000, AppController.Instance.Coins);
                 Assert.Equal(15, AppController.Instance.Hints);
                 Assert.True(Albeza.AlbezaController.Instance.HasRemoveAds);
-                Assert.Contains("no IAPItem matches bundle.1", Water.Player.Commands.Tap("IAPItem.OnClick", "bundle.1"));
+                Assert.StartsWith("IAPItem.OnClick: its button is hidden", s.Do("tap IAPItem.OnClick bundle.1"));
 
                 IAPManager.Instance.ValidateReceipt(Id("bundle.1"));
                 Assert.Equal(8000, AppController.Instance.Coins);
@@ -56,20 +56,16 @@ namespace Water.Tests
         [Fact]
         public void TheVideoRewardFliesToThePanelAndIsKept()
         {
-            string folder;
             using (var s = new Session())
             {
-                folder = s.Folder;
                 s.Do("tap MainController.GotoShop", "tap ShopController.WatchVideo");
                 Assert.Contains("You received 100 coins!", s.Output);
                 Assert.Equal(5100, AppController.Instance.Coins);
                 Assert.Contains("coins: 5000", s.Do("popup Ok"));
                 Assert.Contains("coins: 5100", s.Do("wait 1"));
                 Assert.Equal(1, SecurePrefs.GetLong(AppController.TkStoreVideoWatch));
-            }
 
-            using (var s = new Session(folder))
-            {
+                s.Restart();
                 Assert.Contains("coins: 5100", s.Do("screen"));
             }
         }
