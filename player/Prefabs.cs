@@ -28,7 +28,6 @@ namespace Water.Player
             }
 
             Host.RegisterPrefab("Views/main", () => View<MainFlowView>("main"));
-            Host.RegisterPrefab("Views/precise", () => View<MainFlowView>("precise"));
             Host.RegisterPrefab("Views/dont_drop", () => View<DontDropFlowView>("dont_drop"));
             Host.RegisterPrefab("Views/turn_on", () => View<TurnOnFlowView>("turn_on"));
             Host.RegisterPrefab("Views/flip", () => View<FlipFlowView>("flip"));

@@ -82,7 +82,7 @@ namespace Water.Flows {
 
 		/// <summary>
 		/// The main set keeps the default prefix that level select reads. Any other set gets its own,
-		/// e.g. "thumbs_precise_", so its previews never overwrite those of the main levels.
+		/// e.g. "thumbs_dont_drop_", so its previews never overwrite those of the main levels.
 		/// </summary>
 		public virtual string GetThumbnailPrefix() {
 			if (levelClass == "main") {

@@ -72,6 +72,13 @@ namespace Water.Items
 				return;
 			}
 
+			// Level data can hand the smile over to other code, which then calls ForceSmile
+			// itself.
+			if (this.data.manualSmile)
+			{
+				return;
+			}
+
 			// Rebuilt each frame, so water that drains away lowers the fill again.
 			this.statusDict.Clear();
 
@@ -93,9 +100,8 @@ namespace Water.Items
 			}
 
 			// Smiles only when every trigger holds water. A glass with no triggers smiles on its
-			// first frame. Level data can hand the smile over to other code, which then calls
-			// ForceSmile itself.
-			if (!this.data.manualSmile && this.statusDict.Count >= this.triggers.Length)
+			// first frame.
+			if (this.statusDict.Count >= this.triggers.Length)
 			{
 				this.ForceSmile();
 			}

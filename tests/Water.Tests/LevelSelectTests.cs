@@ -36,6 +36,12 @@ namespace Water.Tests
 
                 s.Do("tap MainController.LoadGame", "touch 400 1100", "drag 500 1100", "drag 600 1100", "release", "wait 3");
                 s.TakePrize();
+
+                // A worse replay from its tile (a 10-unit stroke: 1 star) keeps the 3 stars.
+                s.Do("tap MainFlowView.Home", "tap MainController.ChooseLevels", "tap LevelsCategoryItem.OnClick 1", "tap LevelsItem.OnClick 1");
+                s.Do("touch 40 1100", "drag 1040 1100", "release", "wait 5", "tap CompleteStarsController.Back");
+                Assert.Contains("player.successLevel {level=1, currentTotalStar=3, totalStar=1", s.Output);
+                s.TakePrize();
                 s.Do("tap MainFlowView.Home", "tap MainController.ChooseLevels");
                 Assert.Contains("starText: 3/93", s.Do("screen"));
                 screen = s.Do("tap LevelsCategoryItem.OnClick 1");

@@ -3,14 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Water.Flows;
-using Water.Flows.Views;
 using Xunit;
 
 namespace Water.Tests
 {
-    /// <summary>Playing a main level (win, lose, retry, next, home) and the precise class.</summary>
+    /// <summary>Playing a main level: win, lose, retry, next, home.</summary>
     public class PlayTests
     {
         /// <summary>A 2-unit stroke under level 1's pipe: it starts the simulation and leaves 13 of 15 ink.</summary>
@@ -81,38 +78,18 @@ namespace Water.Tests
             }
         }
 
-        /// <summary>There is no menu entry for the precise class: the game info is set and Game loaded over the hidden menu.</summary>
+        /// <summary>
+        /// Stars from the ink left of 15: above two thirds 3, above one third 2, else 1. The win test leaves 13 (3 stars)
+        /// and the complete-stars test 5 (1 star); a 5-unit stroke leaves 10, exactly two thirds: 2 stars.
+        /// </summary>
         [Fact]
-        public void PreciseLevelCompletesWhenItsGlassIsFull()
+        public void StarsFollowTheInkLeft()
         {
             using (var s = new Session())
             {
-                GameController.SetGameInfo("precise", 1);
-                MainController.Instance.SetMainUIEnabled(false);
-                SceneManager.LoadScene("Game", LoadSceneMode.Additive);
-                Assert.Contains("levelText: LEVEL 1", s.Do("screen"));
-                Assert.IsType<PreciseFlow>(LevelController.Instance.Flow);
-                Assert.IsType<MainFlowView>(GameController.Instance.View);
-
-                s.Do(ShortStroke);
-                s.Do("wait 5");
-                Assert.True(GameController.Instance.IsCompleted);
-                Assert.Equal(3, AppController.Instance.GetLevelStars("precise", 1));
-            }
-        }
-
-        /// <summary>Stars from the ink left of 15: above two thirds 3, above one third 2, else 1 (exactly a third left is 1).</summary>
-        [Theory]
-        [InlineData(440, 640, 3)]
-        [InlineData(290, 790, 2)]
-        [InlineData(40, 1040, 1)]
-        public void StarsFollowTheInkLeft(int fromX, int toX, int stars)
-        {
-            using (var s = new Session())
-            {
-                s.Do("tap MainController.LoadGame", "touch " + fromX + " 1100", "drag " + toX + " 1100", "release", "wait 5");
-                Assert.Equal(stars, AppController.Instance.GetLevelStars("main", 1));
-                Assert.Equal(stars, AppController.Instance.CurrentStars);
+                s.Do("tap MainController.LoadGame", "touch 290 1100", "drag 790 1100", "release", "wait 5");
+                Assert.Equal(2, AppController.Instance.GetLevelStars("main", 1));
+                Assert.Equal(2, AppController.Instance.CurrentStars);
             }
         }
 

@@ -55,11 +55,14 @@ namespace Water.Tests
             else Do("popup Ok");
         }
 
+        /// <summary>Ends the game, so that nothing writes to the data folder any more, and deletes the folder.</summary>
         public void Dispose()
         {
             Console.SetOut(console);
+            var errors = Host.Errors.ToList();
+            Host.Reset();
             Directory.Delete(Folder, true);
-            Assert.Empty(Host.Errors);
+            Assert.Empty(errors);
         }
     }
 }
