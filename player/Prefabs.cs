@@ -128,7 +128,7 @@ namespace Water.Player
             if (rb != null && rb.GetValue(item) == null) rb.SetValue(item, go.GetComponentInChildren<Rigidbody2D>(true));
 
             if (item is Glass glass) glass.waterLayerMask = 1 << WaterLayer;
-            if (item is Turbine1 turbine) turbine.data = new Turbine1.Data(0);
+            if (item is Turbine1 turbine) turbine.data = new Turbine1.Data(-80);
             if (item is HotItem hot) hot.audioSource = go.AddComponent<AudioSource>();
             return Build.Fill(item);
         }

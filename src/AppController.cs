@@ -1104,6 +1104,9 @@ namespace Water
                     catch (Exception e)
                     {
                         Debug.LogError("Error parsing save file: " + e.Message);
+                        var failed = new MNPopup("Load", "The save data could not be read.");
+                        failed.AddAction("Ok", delegate { });
+                        failed.Show();
                     }
                 });
                 popup.Show();

@@ -19,6 +19,10 @@ namespace Water
 			for (var i = 0; i < positions.Length; i++)
 			{
 				positions[i] = points[i].ToVector3();
+				if (i == 0)
+				{
+					bound.center = positions[i];
+				}
 				bound.Encapsulate(positions[i]);
 			}
 

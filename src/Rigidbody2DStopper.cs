@@ -62,6 +62,9 @@ namespace Water
                     if (unSpawnOnDisabled)
                     {
                         SceneSingleton<Spawner>.Instance.UnSpawn(gameObject);
+                        // Enabled again while inactive, so OnEnable runs when the pool hands the
+                        // body out again.
+                        enabled = true;
                     }
                 }
             }

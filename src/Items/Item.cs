@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Five;
 
@@ -33,11 +34,10 @@ namespace Water.Items
 		public void DeserializeTransform(string data)
 		{
 			var parts = data.Split(' ');
-			// float.Parse uses the current culture, so it must match the culture that was used
-			// when saving.
-			this.transform.position = new Vector2(float.Parse(parts[0]), float.Parse(parts[1]));
-			this.transform.rotation = Quaternion.AngleAxis(float.Parse(parts[2]), Vector3.forward);
-			this.transform.localScale = new Vector3(float.Parse(parts[3]), float.Parse(parts[4]), 1f);
+			// Read and written in the invariant culture, so a level loads alike on every locale.
+			this.transform.position = new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
+			this.transform.rotation = Quaternion.AngleAxis(float.Parse(parts[2], CultureInfo.InvariantCulture), Vector3.forward);
+			this.transform.localScale = new Vector3(float.Parse(parts[3], CultureInfo.InvariantCulture), float.Parse(parts[4], CultureInfo.InvariantCulture), 1f);
 		}
 
 		public virtual string Serialize()
@@ -50,11 +50,11 @@ namespace Water.Items
 			// For example, "1.5 -2 90 1 1". The angle comes from eulerAngles, so it falls between
 			// 0 and 360.
 			return string.Concat(
-				this.transform.position.x, " ",
-				this.transform.position.y, " ",
-				this.transform.rotation.eulerAngles.z, " ",
-				this.transform.localScale.x, " ",
-				this.transform.localScale.y
+				this.transform.position.x.ToString(CultureInfo.InvariantCulture), " ",
+				this.transform.position.y.ToString(CultureInfo.InvariantCulture), " ",
+				this.transform.rotation.eulerAngles.z.ToString(CultureInfo.InvariantCulture), " ",
+				this.transform.localScale.x.ToString(CultureInfo.InvariantCulture), " ",
+				this.transform.localScale.y.ToString(CultureInfo.InvariantCulture)
 			);
 		}
 	}

@@ -15,7 +15,7 @@ namespace Water.Items
 
             public Data(float speed)
             {
-                this.speed = -80;
+                this.speed = speed;
             }
         }
 

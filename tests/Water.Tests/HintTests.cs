@@ -15,7 +15,13 @@ namespace Water.Tests
                 var app = AppController.Instance;
                 Assert.Contains("coins: 4900", s.Do("tap MainController.LoadGame", "tap MainFlowView.Hint"));
                 Assert.Contains("Tracker: player.useHint {level=1, currentTotalStar=0, hintAmountSpendCoin=100, hintOrder=1}", s.Output);
-                Assert.Equal(new Vector3(2, 1, 0), Session.Live<Hint>().Single().transform.position);
+                var hint = Session.Live<Hint>().Single();
+                Assert.Equal(new Vector3(2, 1, 0), hint.transform.position);
+
+                // The box fits a stroke that lies away from the hint's origin.
+                hint.SetData(new[] { new Vector2(1, 1), new Vector2(3, 1) });
+                Assert.Equal(new Vector2(2, 1), hint.boxCollider.offset);
+                Assert.Equal(new Vector2(2.1f, 0.1f), hint.boxCollider.size);
 
                 s.Do("tap MainFlowView.Hint", "tap MainFlowView.Retry", "tap MainFlowView.Hint");
                 Assert.Equal(4900, app.Coins);

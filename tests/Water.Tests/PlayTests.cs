@@ -28,6 +28,8 @@ namespace Water.Tests
                 Assert.True(LevelController.Instance.IsSimulated);
 
                 Assert.Contains("starsText: 3/3 STARS", s.Do("wait 4"));
+                // Drops that fell off the screen and came back from the pool fall again.
+                Assert.DoesNotContain(Session.Live<Rigidbody2DStopper>(), d => !d.GetComponent<Rigidbody2D>().simulated);
                 Assert.Equal(3, app.GetLevelStars("main", 1));
                 Assert.Equal(3, app.CurrentStars);
                 Assert.Equal(2, app.CurrentLevel);
@@ -90,6 +92,26 @@ namespace Water.Tests
                 s.Do("tap MainController.LoadGame", "touch 290 1100", "drag 790 1100", "release", "wait 5");
                 Assert.Equal(2, AppController.Instance.GetLevelStars("main", 1));
                 Assert.Equal(2, AppController.Instance.CurrentStars);
+            }
+        }
+
+        [Fact]
+        public void LevelLoadsAlikeUnderACommaDecimalCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                using (var s = new Session())
+                {
+                    AppController.Instance.ChooseLevel(2);
+                    s.Do("tap MainController.LoadGame");
+                    Assert.Equal(new Vector3(-1.5f, 4, 0), Session.Live<Items.Pipe>().Single().transform.position);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
