@@ -17,15 +17,15 @@ namespace Water {
 		/// The toggles start from the stored consent values, with no animation.
 		/// </summary>
 		private void Start() {
-			toggleAnalytics.SetState(Singleton<AlbezaController>.Instance.AnalyticsConsent, false);
-			toggleAds.SetState(Singleton<AlbezaController>.Instance.AdsConsent, false);
+			toggleAnalytics.SetState(AlbezaController.Instance.AnalyticsConsent, false);
+			toggleAds.SetState(AlbezaController.Instance.AdsConsent, false);
 		}
 
 		/// <summary>
 		/// Refreshes the main scene's consent UI before unloading this additive scene.
 		/// </summary>
 		public void Back() {
-			SceneSingleton<MainController>.Instance.UpdateGDPRUI();
+			MainController.Instance.UpdateGDPRUI();
 			SceneManager.UnloadSceneAsync("GDPR");
 		}
 
@@ -70,8 +70,8 @@ namespace Water {
 		/// Stores full consent and confirms it before closing.
 		/// </summary>
 		public void AcceptAll() {
-			Singleton<AlbezaController>.Instance.SetConsentEnabled(true, true);
-			Singleton<AlbezaController>.Instance.ConfirmGDPRConsent();
+			AlbezaController.Instance.SetConsentEnabled(true, true);
+			AlbezaController.Instance.ConfirmGDPRConsent();
 			Back();
 		}
 
@@ -91,8 +91,8 @@ namespace Water {
 		/// Commits exactly what the toggles show, including partial or no consent.
 		/// </summary>
 		public void Understand() {
-			Singleton<AlbezaController>.Instance.SetConsentEnabled(toggleAnalytics.IsOn, toggleAds.IsOn);
-			Singleton<AlbezaController>.Instance.ConfirmGDPRConsent();
+			AlbezaController.Instance.SetConsentEnabled(toggleAnalytics.IsOn, toggleAds.IsOn);
+			AlbezaController.Instance.ConfirmGDPRConsent();
 			Back();
 		}
 	}

@@ -98,21 +98,21 @@ namespace Water {
 		/// </summary>
 		public void RollAgain() {
 			SecurePrefs.AddLong("tracker_gacha_again_push", 1);
-			Singleton<AppController>.Instance.ShowRewardedAd(() => {
+			AppController.Instance.ShowRewardedAd(() => {
 				// Hide double up
 				buttonDoubleUp.gameObject.SetActive(false);
 				if (!isDoubleUp) {
 					// New gacha
-					Singleton<AppController>.Instance.NewGachaBall();
+					AppController.Instance.NewGachaBall();
 				} else {
 					// Add reward
 					if (reward.coins > 0) {
-						Singleton<AppController>.Instance.AddCoins(reward.coins, "spin");
-						Singleton<CurrencyEffectController>.Instance.SpawnCoins(reward.coins, rewardedGachaBallImage.transform.position, PanelCoins.Instance, Color.white);
+						AppController.Instance.AddCoins(reward.coins, "spin");
+						CurrencyEffectController.Instance.SpawnCoins(reward.coins, rewardedGachaBallImage.transform.position, PanelCoins.Instance, Color.white);
 					}
 					if (reward.hints > 0) {
-						Singleton<AppController>.Instance.AddHints(reward.hints, "spin");
-						Singleton<CurrencyEffectController>.Instance.SpawnHints(reward.hints, rewardedGachaBallImage.transform.position, PanelHints.Instance, Color.white);
+						AppController.Instance.AddHints(reward.hints, "spin");
+						CurrencyEffectController.Instance.SpawnHints(reward.hints, rewardedGachaBallImage.transform.position, PanelHints.Instance, Color.white);
 					}
 
 					isDoubleUp = false;
@@ -125,9 +125,9 @@ namespace Water {
 		}
 
 		public void Skip() {
-			Singleton<AlbezaController>.Instance.DisableInput();
+			AlbezaController.Instance.DisableInput();
 			canvasGroup.DOFade(0f, 0.2f).OnComplete(() => {
-				Singleton<AlbezaController>.Instance.EnableInput();
+				AlbezaController.Instance.EnableInput();
 				SceneManager.UnloadSceneAsync("GachaBall");
 			});
 		}
@@ -142,7 +142,7 @@ namespace Water {
 		/// </summary>
 		private IEnumerator GetGachaCoroutine() {
 			// Disable input
-			Singleton<AlbezaController>.Instance.DisableInput();
+			AlbezaController.Instance.DisableInput();
 
 			// Finishes the intro animation at once, so the box is in its final place if Get is
 			// pressed early.
@@ -238,15 +238,15 @@ namespace Water {
 			rewardedGachaBallImage.gameObject.SetActive(false);
 			// Add reward
 			if (reward.coins > 0) {
-				Singleton<AppController>.Instance.AddCoins(reward.coins, "spin");
-				Singleton<CurrencyEffectController>.Instance.SpawnCoins(reward.coins, rewardedGachaBallImage.transform.position, PanelCoins.Instance, Color.white);
+				AppController.Instance.AddCoins(reward.coins, "spin");
+				CurrencyEffectController.Instance.SpawnCoins(reward.coins, rewardedGachaBallImage.transform.position, PanelCoins.Instance, Color.white);
 			}
 			if (reward.hints > 0) {
-				Singleton<AppController>.Instance.AddHints(reward.hints, "spin");
-				Singleton<CurrencyEffectController>.Instance.SpawnHints(reward.hints, rewardedGachaBallImage.transform.position, PanelHints.Instance, Color.white);
+				AppController.Instance.AddHints(reward.hints, "spin");
+				CurrencyEffectController.Instance.SpawnHints(reward.hints, rewardedGachaBallImage.transform.position, PanelHints.Instance, Color.white);
 			}
 			// Enable input
-			Singleton<AlbezaController>.Instance.EnableInput();
+			AlbezaController.Instance.EnableInput();
 
 			// Wait for a second and a half
 			yield return Wait.For(1.5f);

@@ -42,7 +42,7 @@ namespace Water {
 
 		public void Spin() {
 			// Disable input
-			Singleton<AlbezaController>.Instance.DisableInput();
+			AlbezaController.Instance.DisableInput();
 			StartCoroutine(SpinCoroutine());
 		}
 
@@ -52,21 +52,21 @@ namespace Water {
 		/// </summary>
 		public void SpinAgain() {
 			SecurePrefs.AddLong("tracker_spinwheel_again_push", 1);
-			Singleton<AppController>.Instance.ShowRewardedAd(() => {
+			AppController.Instance.ShowRewardedAd(() => {
 				// Hide double up
 				buttonDoubleUp.gameObject.SetActive(false);
 				if (!isDoubleUp) {
 					// New gacha
-					Singleton<AppController>.Instance.NewGacha();
+					AppController.Instance.NewGacha();
 				} else {
 					// Add reward
 					if (hints > 0) {
-						Singleton<AppController>.Instance.AddHints(hints, "spin");
-						Singleton<CurrencyEffectController>.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
+						AppController.Instance.AddHints(hints, "spin");
+						CurrencyEffectController.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
 					}
 					if (coins > 0) {
-						Singleton<AppController>.Instance.AddCoins(coins, "spin");
-						Singleton<CurrencyEffectController>.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
+						AppController.Instance.AddCoins(coins, "spin");
+						CurrencyEffectController.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
 					}
 
 					isDoubleUp = false;
@@ -94,7 +94,7 @@ namespace Water {
 				lastRotation = wheel.transform.rotation.eulerAngles.z;
 				tickTime += deltaRotation;
 				if (tickTime >= 50f) {
-					Singleton<AudioManager>.Instance.Play(soundSpin, Random.Range(0.5f, 1f));
+					AudioManager.Instance.Play(soundSpin, Random.Range(0.5f, 1f));
 					tickTime = 0f;
 				}
 			});
@@ -140,18 +140,18 @@ namespace Water {
 
 			// Add reward
 			if (hints > 0) {
-				Singleton<AppController>.Instance.AddHints(hints, "spin");
-				Singleton<CurrencyEffectController>.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
+				AppController.Instance.AddHints(hints, "spin");
+				CurrencyEffectController.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
 			}
 			if (coins > 0) {
-				Singleton<AppController>.Instance.AddCoins(coins, "spin");
-				Singleton<CurrencyEffectController>.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
+				AppController.Instance.AddCoins(coins, "spin");
+				CurrencyEffectController.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
 			}
 			// Saves progress right after granting, before input is enabled again.
-			Singleton<AlbezaController>.Instance.SaveProgress();
+			AlbezaController.Instance.SaveProgress();
 
 			// Enable input
-			Singleton<AlbezaController>.Instance.EnableInput();
+			AlbezaController.Instance.EnableInput();
 
 			// Wait for a second and a half
 			yield return Wait.For(1.5f);

@@ -15,18 +15,18 @@ namespace Water
 
 		private void Start()
 		{
-			this.priceText.text = Five.IAPManager.Instance.GetProductCompletePrice(this.id);
+			this.priceText.text = IAPManager.Instance.GetProductCompletePrice(this.id);
 			
 			if (this.valueText != null)
 			{
 				// The remote key is the product id with the app identifier prefix removed.
-				this.valueText.text = Five.RemoteVars.Get<int>("iap", this.id.Replace(Application.identifier + ".", string.Empty)).ToString();
+				this.valueText.text = RemoteVars.Get<int>("iap", this.id.Replace(Application.identifier + ".", string.Empty)).ToString();
 			}
 		}
 
 		public void OnClick()
 		{
-			Five.IAPManager.Instance.Purchase(this.id);
+			IAPManager.Instance.Purchase(this.id);
 		}
 	}
 }

@@ -28,12 +28,12 @@ namespace Water {
             panelLocked.gameObject.SetActive(!isUnlocked);
             // The needed-star count is filled in even when unlocked. It only shows with the lock
             // panel.
-            starNeededText.text = Singleton<AppController>.Instance.GetStarsNeededInChapter(chapter).ToString();
+            starNeededText.text = AppController.Instance.GetStarsNeededInChapter(chapter).ToString();
         }
 
         private void OnDestroy() {
             // Only custom previews are destroyed here. Other textures are left alone.
-            if (Singleton<AppController>.Instance.HasCustomLevelPreview(startLevel, "thumbs_")
+            if (AppController.Instance.HasCustomLevelPreview(startLevel, "thumbs_")
                 && previewImage.texture != null) {
                 Destroy(previewImage.texture);
                 previewImage.texture = null;

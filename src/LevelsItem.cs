@@ -41,7 +41,7 @@ namespace Water {
         }
 
         private void OnDestroy() {
-            if (Singleton<AppController>.Instance.HasCustomLevelPreview(level, "thumbs_")
+            if (AppController.Instance.HasCustomLevelPreview(level, "thumbs_")
                 && previewImage.texture != null) {
                 Destroy(previewImage.texture);
                 previewImage.texture = null;

@@ -25,9 +25,9 @@ namespace Water {
 
         public void ClearColliders() {
             // Without a Spawner, for example during scene teardown, the list is kept.
-            if (SceneSingleton<Spawner>.Instance != null) {
+            if (Spawner.Instance != null) {
                 for (int i = 0; i < colliders.Count; i++) {
-                    SceneSingleton<Spawner>.Instance.UnSpawn(colliders[i].gameObject);
+                    Spawner.Instance.UnSpawn(colliders[i].gameObject);
                 }
 
                 colliders.Clear();
@@ -48,7 +48,7 @@ namespace Water {
             // A line that falls below y = -20 is recycled along with its colliders.
             if (rb.position.y < -20) {
                 ClearColliders();
-                SceneSingleton<Spawner>.Instance.UnSpawn(gameObject);
+                Spawner.Instance.UnSpawn(gameObject);
             }
         }
     }

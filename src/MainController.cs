@@ -139,7 +139,7 @@ namespace Water
 
             if (!AlbezaController.Instance.AnalyticsConsent || !AlbezaController.Instance.AdsConsent)
             {
-                if (SceneSingleton<GDPRController>.Instance == null)
+                if (GDPRController.Instance == null)
                 {
                     if (AlbezaController.Instance.IsGDPRApplicable == true)
                     {
@@ -226,12 +226,12 @@ namespace Water
         {
             SceneManager.LoadScene("GDPR", LoadSceneMode.Additive);
 
-            while (SceneSingleton<GDPRController>.Instance == null)
+            while (GDPRController.Instance == null)
             {
                 yield return null;
             }
 
-            SceneSingleton<GDPRController>.Instance.ShowIntro();
+            GDPRController.Instance.ShowIntro();
         }
 
         public void FixGDPRSettings()
@@ -243,12 +243,12 @@ namespace Water
         {
             SceneManager.LoadScene("GDPR", LoadSceneMode.Additive);
 
-            while (SceneSingleton<GDPRController>.Instance == null)
+            while (GDPRController.Instance == null)
             {
                 yield return null;
             }
 
-            SceneSingleton<GDPRController>.Instance.ShowSettings();
+            GDPRController.Instance.ShowSettings();
         }
         
         public void UpdateObjects()

@@ -38,7 +38,7 @@ namespace Water
 
         private void OnEnable()
         {
-            if (Albeza.AlbezaController.IsReady && AlbezaController.Instance.HasRemoveAds)
+            if (AlbezaController.IsReady && AlbezaController.Instance.HasRemoveAds)
             {
                 gameObject.SetActive(false);
                 return;
@@ -60,7 +60,7 @@ namespace Water
             {
                 Albeza.UI.CrossPromo.Thumbnail.Hide();
 
-                if (Albeza.AlbezaController.IsReady && AlbezaController.Instance.IsAllowedToPreloadAds)
+                if (AlbezaController.IsReady && AlbezaController.Instance.IsAllowedToPreloadAds)
                 {
                     Albeza.UI.CrossPromo.Thumbnail.Refresh();
                 }
@@ -74,9 +74,9 @@ namespace Water
             // A zero x scale means the panel is collapsed, so nothing is shown.
             if (transform.localScale.x == 0) return;
 
-            if (Albeza.AlbezaController.IsReady)
+            if (AlbezaController.IsReady)
             {
-                if (Albeza.AlbezaController.Instance.HasRemoveAds)
+                if (AlbezaController.Instance.HasRemoveAds)
                 {
                     gameObject.SetActive(false);
                     return;
@@ -90,12 +90,12 @@ namespace Water
 
                     // Preloading waits until GDPR consent is confirmed where GDPR applies and
                     // until ad preloading is allowed.
-                    if(Albeza.AlbezaController.Instance.IsGDPRApplicable == true && !Albeza.AlbezaController.Instance.IsGDPRConsentConfirmed)
+                    if(AlbezaController.Instance.IsGDPRApplicable == true && !AlbezaController.Instance.IsGDPRConsentConfirmed)
                     {
                         OK = false;
                     }
 
-                    if (!Albeza.AlbezaController.Instance.IsAllowedToPreloadAds)
+                    if (!AlbezaController.Instance.IsAllowedToPreloadAds)
                     {
                         OK = false;
                     }

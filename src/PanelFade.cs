@@ -130,12 +130,12 @@ namespace Water
 
         public static void Show(Action action = null)
         {
-            Singleton<PanelFade>.Instance.ShowFade(action);
+            PanelFade.Instance.ShowFade(action);
         }
 
         public static void Hide(Action action = null)
         {
-            Singleton<PanelFade>.Instance.HideFade(action);
+            PanelFade.Instance.HideFade(action);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Water
 
             if (currentDuration <= 0)
             {
-                SceneSingleton<Spawner>.Instance.UnSpawn(gameObject);
+                Spawner.Instance.UnSpawn(gameObject);
             }
         }
     }

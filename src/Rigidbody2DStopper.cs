@@ -61,7 +61,7 @@ namespace Water
 
                     if (unSpawnOnDisabled)
                     {
-                        SceneSingleton<Spawner>.Instance.UnSpawn(gameObject);
+                        Spawner.Instance.UnSpawn(gameObject);
                         // Enabled again while inactive, so OnEnable runs when the pool hands the
                         // body out again.
                         enabled = true;

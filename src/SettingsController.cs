@@ -72,12 +72,12 @@ namespace Water
         {
             SceneManager.LoadScene("GDPR", LoadSceneMode.Additive);
 
-            while (SceneSingleton<GDPRController>.Instance == null)
+            while (GDPRController.Instance == null)
             {
                 yield return null;
             }
 
-            SceneSingleton<GDPRController>.Instance.ShowSettings();
+            GDPRController.Instance.ShowSettings();
         }
 
         public void RateUs()

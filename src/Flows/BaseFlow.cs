@@ -35,8 +35,8 @@ namespace Water.Flows {
 		/// torn down.
 		/// </summary>
 		public virtual void OnInitialized() {
-			levelClass = SceneSingleton<GameController>.Instance.CurrentGameClass;
-			level = SceneSingleton<GameController>.Instance.CurrentLevel;
+			levelClass = GameController.Instance.CurrentGameClass;
+			level = GameController.Instance.CurrentLevel;
 			attemptStartTime = Time.time;
 		}
 
@@ -46,7 +46,7 @@ namespace Water.Flows {
 		/// </summary>
 		public virtual void OnDestroyed() {
 			if (!isCompleted) {
-				Singleton<AppController>.Instance.IncrementLevelPlaytime(levelClass, level, Time.time - attemptStartTime);
+				AppController.Instance.IncrementLevelPlaytime(levelClass, level, Time.time - attemptStartTime);
 			}
 		}
 
@@ -100,11 +100,11 @@ namespace Water.Flows {
 		/// nothing is recorded then.
 		/// </summary>
 		protected State Complete() {
-			if (SceneSingleton<GameController>.Instance.IsRetrying) {
+			if (GameController.Instance.IsRetrying) {
 				return State.Playing;
 			}
 
-			var app = Singleton<AppController>.Instance;
+			var app = AppController.Instance;
 			stars = CountStars();
 			isCompleted = true;
 
@@ -125,12 +125,12 @@ namespace Water.Flows {
 		/// without ink to spend earns all 3.
 		/// </summary>
 		private int CountStars() {
-			var metadata = SceneSingleton<LevelController>.Instance.Metadata;
+			var metadata = LevelController.Instance.Metadata;
 			if (metadata == null || metadata.data.ink <= 0f) {
 				return 3;
 			}
 
-			var ratio = SceneSingleton<DrawController>.Instance.InkLeft / metadata.data.ink;
+			var ratio = DrawController.Instance.InkLeft / metadata.data.ink;
 			if (ratio > 2f / 3f) {
 				return 3;
 			}

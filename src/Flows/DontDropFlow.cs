@@ -27,7 +27,7 @@ namespace Water.Flows {
 		/// the level first.
 		/// </summary>
 		public override void OnReady() {
-			SceneSingleton<GameController>.Instance.DisableTimer();
+			GameController.Instance.DisableTimer();
 		}
 
 		public override State OnUpdate() {
@@ -38,7 +38,7 @@ namespace Water.Flows {
 				}
 			}
 
-			if (SceneSingleton<LevelController>.Instance.SimulationTime >= SceneSingleton<GameController>.Instance.SimulationMaxDuration) {
+			if (LevelController.Instance.SimulationTime >= GameController.Instance.SimulationMaxDuration) {
 				return Complete();
 			}
 			return State.Playing;

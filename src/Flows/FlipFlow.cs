@@ -51,12 +51,12 @@ namespace Water.Flows {
 		/// </summary>
 		public void Revive() {
 			isReviveOffered = false;
-			SceneSingleton<LevelController>.Instance.ResetSimulationTimer();
-			SceneSingleton<GameController>.Instance.EnableTimer();
+			LevelController.Instance.ResetSimulationTimer();
+			GameController.Instance.EnableTimer();
 		}
 
 		private void OnCollided() {
-			var game = SceneSingleton<GameController>.Instance;
+			var game = GameController.Instance;
 			if (isReviveOffered || game.IsCompleted || game.IsRetrying) {
 				return;
 			}

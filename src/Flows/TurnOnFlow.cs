@@ -35,7 +35,7 @@ namespace Water.Flows {
 				bulbs[i].ForceSad();
 			}
 
-			Singleton<AppController>.Instance.LogPlayChallengeEvent();
+			AppController.Instance.LogPlayChallengeEvent();
 		}
 
 		/// <summary>
@@ -55,10 +55,10 @@ namespace Water.Flows {
 			}
 			power = total;
 
-			SceneSingleton<GameController>.Instance.TryToResetSimulationTimer();
+			GameController.Instance.TryToResetSimulationTimer();
 
 			// Update power bar
-			var view = SceneSingleton<GameController>.Instance.View as TurnOnFlowView;
+			var view = GameController.Instance.View as TurnOnFlowView;
 			if (view != null) {
 				view.powerBar.value = power / target;
 			}

@@ -83,7 +83,7 @@ namespace Water.Items {
                 if (interval >= data.waterInterval) {
                     if (waterCount > 0 || waterCount == -1) {
                         // spawn one
-                        var water = Five.SceneSingleton<Five.Spawner>.Instance.Spawn("drop");
+                        var water = Spawner.Instance.Spawn("drop");
                         water.transform.SetParent(waterContainer);
                         water.transform.position = transform.position + new Vector3(
                             UnityEngine.Random.Range(-data.spawnRadius, data.spawnRadius), 
@@ -104,7 +104,7 @@ namespace Water.Items {
                 soundInterval += Time.deltaTime;
                 // Plays the flow sound at most every 0.25 s, with a random pitch from 0.8 to 1.2.
                 if (soundInterval >= .25f) {
-                    if (Five.Singleton<Albeza.AlbezaController>.Instance.IsSFXMuted == false)
+                    if (Albeza.AlbezaController.Instance.IsSFXMuted == false)
                     {
                         audioSource.pitch = UnityEngine.Random.Range(.8f, 1.2f);
                         audioSource.Play();

@@ -29,18 +29,18 @@ namespace Water.Flows.Views {
 		/// the last level of a challenge set it starts over from level 1, as the challenges screen does.
 		/// </summary>
 		public void Next() {
-			var app = Singleton<AppController>.Instance;
-			var gameClass = SceneSingleton<GameController>.Instance.CurrentGameClass;
+			var app = AppController.Instance;
+			var gameClass = GameController.Instance.CurrentGameClass;
 			if (app.GetLevelCurrent(gameClass) > app.GetLevelCount(gameClass)) {
 				app.ChooseLevel(gameClass, 1);
 			}
 			GameController.SetGameInfo(gameClass, app.GetLevelCurrent(gameClass));
 
 			// Disable input
-			Singleton<AlbezaController>.Instance.DisableInput();
+			AlbezaController.Instance.DisableInput();
 			PanelFade.Show(() => {
 				// Enable input
-				Singleton<AlbezaController>.Instance.EnableInput();
+				AlbezaController.Instance.EnableInput();
 				Pipe.ClearWaters();
 				SceneManager.UnloadSceneAsync("Game");
 				SceneManager.LoadScene("Game", LoadSceneMode.Additive);
@@ -48,11 +48,11 @@ namespace Water.Flows.Views {
 		}
 
 		public void Retry() {
-			SceneSingleton<GameController>.Instance.Retry();
+			GameController.Instance.Retry();
 		}
 
 		public void Home() {
-			SceneSingleton<GameController>.Instance.Home();
+			GameController.Instance.Home();
 		}
 
 		/// <summary>
@@ -60,11 +60,11 @@ namespace Water.Flows.Views {
 		/// price, and with neither the not-enough-coins popup offers a video that shows it for free.
 		/// </summary>
 		public void Hint() {
-			if (SceneSingleton<DrawController>.Instance.IsHintShown) {
+			if (DrawController.Instance.IsHintShown) {
 				return;
 			}
 
-			var app = Singleton<AppController>.Instance;
+			var app = AppController.Instance;
 			int price = HintPrice;
 			if (app.Hints > 0) {
 				app.AddHints(-1, "hint");
@@ -72,11 +72,11 @@ namespace Water.Flows.Views {
 				app.AddCoins(-price, "hint");
 				Tracker.Instance.Log("player.useHint", Tracker.PayloadBasic(), AppController.PayloadHint(price));
 			} else {
-				app.ShowNotEnoughCoins(() => SceneSingleton<DrawController>.Instance.Hint());
+				app.ShowNotEnoughCoins(() => DrawController.Instance.Hint());
 				return;
 			}
 
-			SceneSingleton<DrawController>.Instance.Hint();
+			DrawController.Instance.Hint();
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace Water.Flows.Views {
 		/// cosmetic. A cosmetic draw with nothing left to give falls back to the wheel.
 		/// </summary>
 		public void Gacha() {
-			var app = Singleton<AppController>.Instance;
+			var app = AppController.Instance;
 			switch (app.GetCurrentFreePrizeType()) {
 				case AppController.FreePrizeType.GachaBall:
 					SecurePrefs.AddLong(AppController.TkGachaIcon, 1);
@@ -133,7 +133,7 @@ namespace Water.Flows.Views {
 			var duration = RemoteVars.Get<int>("ads", "free_prize_duration");
 			Cosmetics.UnlockItemLimited(type, item.id, duration);
 			SecurePrefs.AddLong(trackerKey, 1);
-			Singleton<AlbezaController>.Instance.SaveProgress();
+			AlbezaController.Instance.SaveProgress();
 
 			var popup = new MNPopup("Free prize", "You unlocked " + item.id + " for " + duration / 3600 + " hours!");
 			popup.AddAction("Ok", delegate { });

@@ -21,10 +21,10 @@ namespace Water.Flows.Views {
 		/// </summary>
 		public override void Initialize() {
 			// Initialize level
-			levelText.text = SceneSingleton<GameController>.Instance.CurrentLevel + "/" + Singleton<AppController>.Instance.GetLevelCount("dont_drop");
+			levelText.text = GameController.Instance.CurrentLevel + "/" + AppController.Instance.GetLevelCount("dont_drop");
 			panelResult.gameObject.SetActive(false);
 
-			Singleton<AppController>.Instance.LogPlayChallengeEvent();
+			AppController.Instance.LogPlayChallengeEvent();
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Water.Flows.Views {
 		}
 
 		public void ClaimVideo() {
-			Singleton<AppController>.Instance.ShowRewardedAd(() => {
+			AppController.Instance.ShowRewardedAd(() => {
 				Reward(RemoteVars.Get<int>("game", "dont_drop_reward_video"));
 			}, "dont_drop_reward");
 		}
@@ -55,9 +55,9 @@ namespace Water.Flows.Views {
 			}
 			isClaimed = true;
 
-			Singleton<AppController>.Instance.AddCoins(coins, "dont_drop");
-			Singleton<CurrencyEffectController>.Instance.SpawnCoins(coins, Input.mousePosition, PanelCoins.Instance);
-			Singleton<AlbezaController>.Instance.SaveProgress();
+			AppController.Instance.AddCoins(coins, "dont_drop");
+			CurrencyEffectController.Instance.SpawnCoins(coins, Input.mousePosition, PanelCoins.Instance);
+			AlbezaController.Instance.SaveProgress();
 
 			Gacha();
 		}

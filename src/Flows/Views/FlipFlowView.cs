@@ -17,15 +17,15 @@ namespace Water.Flows.Views {
 
 		public override void Initialize() {
 			// Initialize level
-			levelText.text = "LEVEL " + SceneSingleton<GameController>.Instance.CurrentLevel;
+			levelText.text = "LEVEL " + GameController.Instance.CurrentLevel;
 			panelCompleted.gameObject.SetActive(false);
 			panelRevive.gameObject.SetActive(false);
 
-			Singleton<AppController>.Instance.LogPlayChallengeEvent();
+			AppController.Instance.LogPlayChallengeEvent();
 		}
 
 		public override void OnCompleted() {
-			starsText.text = SceneSingleton<LevelController>.Instance.Flow.Stars + "/3 STARS";
+			starsText.text = LevelController.Instance.Flow.Stars + "/3 STARS";
 			panelCompleted.gameObject.SetActive(true);
 
 			Gacha();
@@ -44,10 +44,10 @@ namespace Water.Flows.Views {
 		/// that revives for free.
 		/// </summary>
 		public void Revive() {
-			var app = Singleton<AppController>.Instance;
+			var app = AppController.Instance;
 			if (app.Coins >= RevivePrice) {
 				app.AddCoins(-RevivePrice, "revive");
-				Singleton<AlbezaController>.Instance.SaveProgress();
+				AlbezaController.Instance.SaveProgress();
 				Continue();
 			} else {
 				app.ShowNotEnoughCoins(Continue);
@@ -55,12 +55,12 @@ namespace Water.Flows.Views {
 		}
 
 		public void GiveUp() {
-			SceneSingleton<GameController>.Instance.Retry();
+			GameController.Instance.Retry();
 		}
 
 		private void Continue() {
 			panelRevive.gameObject.SetActive(false);
-			((FlipFlow)SceneSingleton<LevelController>.Instance.Flow).Revive();
+			((FlipFlow)LevelController.Instance.Flow).Revive();
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace Water.Flows.Views {
 		/// </summary>
 		public override void Initialize() {
 			// Initialize level
-			levelText.text = "LEVEL " + SceneSingleton<GameController>.Instance.CurrentLevel;
+			levelText.text = "LEVEL " + GameController.Instance.CurrentLevel;
 			panelCompleted.gameObject.SetActive(false);
 			tutorialChallenges.gameObject.SetActive(false);
 
@@ -32,7 +32,7 @@ namespace Water.Flows.Views {
 		/// popup offers a video for all 3 first.
 		/// </summary>
 		public override void OnCompleted() {
-			var stars = SceneSingleton<LevelController>.Instance.Flow.Stars;
+			var stars = LevelController.Instance.Flow.Stars;
 			ShowStars(stars);
 			panelCompleted.gameObject.SetActive(true);
 
@@ -57,10 +57,10 @@ namespace Water.Flows.Views {
 				yield return null;
 			}
 
-			SceneSingleton<CompleteStarsController>.Instance.SetCallback(watched => {
+			CompleteStarsController.Instance.SetCallback(watched => {
 				if (watched) {
-					var game = SceneSingleton<GameController>.Instance;
-					Singleton<AppController>.Instance.CompleteLevel(game.CurrentGameClass, game.CurrentLevel, 3, 0);
+					var game = GameController.Instance;
+					AppController.Instance.CompleteLevel(game.CurrentGameClass, game.CurrentLevel, 3, 0);
 					ShowStars(3);
 				}
 				OnResult();
@@ -84,11 +84,11 @@ namespace Water.Flows.Views {
 
 		private void Reward() {
 			Gacha();
-			Singleton<AppController>.Instance.ShowInterstitialAd();
+			AppController.Instance.ShowInterstitialAd();
 		}
 
 		private bool AreChallengesUnlocked() {
-			return Singleton<AppController>.Instance.IsLevelUnlocked(RemoteVars.Get<int>("ui", "challenge_min_level"));
+			return AppController.Instance.IsLevelUnlocked(RemoteVars.Get<int>("ui", "challenge_min_level"));
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Water.Flows.Views {
 		/// </summary>
 		public override void Initialize() {
 			// Initialize level
-			levelText.text = SceneSingleton<GameController>.Instance.CurrentLevel + "/" + Singleton<AppController>.Instance.GetLevelCount("turn_on");
+			levelText.text = GameController.Instance.CurrentLevel + "/" + AppController.Instance.GetLevelCount("turn_on");
 
 			// Initialize power bar
 			powerBar.value = 0f;
@@ -48,11 +48,11 @@ namespace Water.Flows.Views {
 		/// </summary>
 		private IEnumerator ResultCoroutine() {
 			// Disable input
-			Singleton<AlbezaController>.Instance.DisableInput();
+			AlbezaController.Instance.DisableInput();
 			// Wait
 			yield return Wait.For(1f);
 			// Enable input
-			Singleton<AlbezaController>.Instance.EnableInput();
+			AlbezaController.Instance.EnableInput();
 			// Gacha
 			Gacha();
 		}
@@ -64,10 +64,10 @@ namespace Water.Flows.Views {
 		/// </summary>
 		private void Update() {
 			// Check is simulated
-			if (SceneSingleton<GameController>.Instance.TimeRemaining <= SceneSingleton<GameController>.Instance.SimulationMinResetDuration && 
-				SceneSingleton<LevelController>.Instance.IsSimulated && !SceneSingleton<LevelController>.Instance.IsFinished) {
+			if (GameController.Instance.TimeRemaining <= GameController.Instance.SimulationMinResetDuration && 
+				LevelController.Instance.IsSimulated && !LevelController.Instance.IsFinished) {
 				panelTimer.gameObject.SetActive(true);
-				panelTimerText.text = Mathf.CeilToInt(SceneSingleton<GameController>.Instance.TimeRemaining).ToString();
+				panelTimerText.text = Mathf.CeilToInt(GameController.Instance.TimeRemaining).ToString();
 			} else {
 				panelTimer.gameObject.SetActive(false);
 			}
