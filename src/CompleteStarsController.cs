@@ -40,7 +40,7 @@ public class CompleteStarsController : SceneSingleton<CompleteStarsController>
         buttonWatchVideo.transform.localScale =
         buttonSkip.transform.localScale = Vector3.zero;
 
-        SecurePrefs.AddLong("tracker_collect_star_icon", 1);
+        SecurePrefs.AddLong(AppController.TkCollectStarIcon, 1);
 
         canvasGroup.alpha = 0;
 
@@ -90,12 +90,12 @@ public class CompleteStarsController : SceneSingleton<CompleteStarsController>
 
     public void WatchVideo()
     {
-        SecurePrefs.AddLong("tracker_collect_star_push", 1);
+        SecurePrefs.AddLong(AppController.TkCollectStarPush, 1);
 
         // The flag and Back run only from the ad's completion callback, so leaving the ad early
         // never reports it as watched.
         AppController.Instance.ShowRewardedAd(() => {
-            SecurePrefs.AddLong("tracker_collect_star_watch", 1);
+            SecurePrefs.AddLong(AppController.TkCollectStarWatch, 1);
             watched = true;
             Back();
         }, "complete_star");

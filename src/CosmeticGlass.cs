@@ -19,22 +19,22 @@ public class CosmeticGlass : CosmeticItem
 
     public Sprite LoadGlassSprite()
     {
-        return Resources.Load<Sprite>("Cosmetics/Glasses/" + this.resourcesName);
+        return Resources.Load<Sprite>(AppController.ResourcesCosmeticsGlassPath + this.resourcesName);
     }
 
     public Sprite LoadFaceSadSprite()
     {
-        return Resources.Load<Sprite>("Cosmetics/Faces/" + this.faceSad);
+        return Resources.Load<Sprite>(AppController.ResourcesCosmeticsFacePath + this.faceSad);
     }
 
     public Sprite LoadFaceHappySprite()
     {
-        return Resources.Load<Sprite>("Cosmetics/Faces/" + this.faceHappy);
+        return Resources.Load<Sprite>(AppController.ResourcesCosmeticsFacePath + this.faceHappy);
     }
 
     public Sprite LoadFaceExcitedSprite()
     {
-        return Resources.Load<Sprite>("Cosmetics/Faces/" + this.faceExcited);
+        return Resources.Load<Sprite>(AppController.ResourcesCosmeticsFacePath + this.faceExcited);
     }
 
     public override void SetupRemoteVars()

@@ -66,7 +66,7 @@ public class CosmeticGlassItem : MonoBehaviour
         if (this.duration > 0f)
         {
             // Whole seconds since year 1 in UTC; 10,000,000 ticks make one second.
-            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / 10000000L;
+            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
             this.panelTimer.gameObject.SetActive(true);
         }
     }
@@ -123,7 +123,7 @@ public class CosmeticGlassItem : MonoBehaviour
         {
             // Remaining seconds are the duration minus the seconds since Init; with 3600 left and
             // 100 seconds gone the timer shows 3500.
-            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / 10000000L) - this.lastUpdatedDuration));
+            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond) - this.lastUpdatedDuration));
 
             if (timerLeft > 0)
             {

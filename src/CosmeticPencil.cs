@@ -17,7 +17,7 @@ public class CosmeticPencil : CosmeticItem
 
     public Sprite LoadSprite()
     {
-        return Resources.Load<Sprite>("Cosmetics/Pencils/" + this.resourcesName);
+        return Resources.Load<Sprite>(AppController.ResourcesCosmeticsPencilPath + this.resourcesName);
     }
 
     public override void SetupRemoteVars()

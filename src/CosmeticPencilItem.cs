@@ -63,7 +63,7 @@ public class CosmeticPencilItem : MonoBehaviour
         {
             // Start point in whole seconds for the countdown in Update; 10,000,000 ticks make one
             // second.
-            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / 10000000L;
+            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
             this.panelTimer.gameObject.SetActive(true);
         }
     }
@@ -117,7 +117,7 @@ public class CosmeticPencilItem : MonoBehaviour
         if (this.panelTimer.gameObject.activeSelf)
         {
             // Seconds left: duration minus seconds since Init; 60 left and 15 gone leaves 45.
-            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / 10000000L) - this.lastUpdatedDuration));
+            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond) - this.lastUpdatedDuration));
 
             if (timerLeft > 0)
             {

@@ -59,7 +59,7 @@ public class CosmeticWaterItem : MonoBehaviour
         if (this.duration > 0f)
         {
             // Whole seconds in UTC at Init, used as the countdown base in Update.
-            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / 10000000L;
+            this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
             this.panelTimer.gameObject.SetActive(true);
         }
     }
@@ -112,7 +112,7 @@ public class CosmeticWaterItem : MonoBehaviour
         if (this.panelTimer.gameObject.activeSelf)
         {
             // Remaining seconds: duration minus elapsed seconds, converted to a whole number.
-            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / 10000000L) - this.lastUpdatedDuration));
+            long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond) - this.lastUpdatedDuration));
 
             if (timerLeft > 0)
             {

@@ -97,7 +97,7 @@ namespace Water {
 		/// roll-again.
 		/// </summary>
 		public void RollAgain() {
-			SecurePrefs.AddLong("tracker_gacha_again_push", 1);
+			SecurePrefs.AddLong(AppController.TkGachaAgainPush, 1);
 			AppController.Instance.ShowRewardedAd(() => {
 				// Hide double up
 				buttonDoubleUp.gameObject.SetActive(false);
@@ -120,7 +120,7 @@ namespace Water {
 					buttonRollAgain.gameObject.SetActive(true);
 					buttonRollAgain.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack);
 				}
-				SecurePrefs.AddLong("tracker_gacha_again_watch", 1);
+				SecurePrefs.AddLong(AppController.TkGachaAgainWatch, 1);
 			}, "spin_again_gacha_ball");
 		}
 

@@ -51,7 +51,7 @@ namespace Water {
 		/// once more. It then switches the button back to spin-again.
 		/// </summary>
 		public void SpinAgain() {
-			SecurePrefs.AddLong("tracker_spinwheel_again_push", 1);
+			SecurePrefs.AddLong(AppController.TkSpinWheelAgainPush, 1);
 			AppController.Instance.ShowRewardedAd(() => {
 				// Hide double up
 				buttonDoubleUp.gameObject.SetActive(false);
@@ -74,7 +74,7 @@ namespace Water {
 					buttonSpinAgain.gameObject.SetActive(true);
 					buttonSpinAgain.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack);
 				}
-				SecurePrefs.AddLong("tracker_spinwheel_again_watch", 1);
+				SecurePrefs.AddLong(AppController.TkSpinWheelAgainWatch, 1);
 			}, "spin_again");
 		}
 

@@ -143,7 +143,7 @@ namespace Water {
         /// </summary>
         private void SpawnItem(string prefabName, string transformData, string itemData) {
             // deserialize and spawn the item
-            var prefab = Resources.Load<Item>("Items/" + prefabName);
+            var prefab = Resources.Load<Item>(AppController.ResourcesItemsPath + prefabName);
             var item = Instantiate(prefab, transform);
             item.name = prefabName;
             item.DeserializeTransform(transformData);

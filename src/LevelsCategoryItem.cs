@@ -33,7 +33,7 @@ namespace Water {
 
         private void OnDestroy() {
             // Only custom previews are destroyed here. Other textures are left alone.
-            if (AppController.Instance.HasCustomLevelPreview(startLevel, "thumbs_")
+            if (AppController.Instance.HasCustomLevelPreview(startLevel, AppController.DefaultThumbnailPrefix)
                 && previewImage.texture != null) {
                 Destroy(previewImage.texture);
                 previewImage.texture = null;

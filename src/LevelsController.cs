@@ -43,8 +43,8 @@ namespace Water {
             for (int i = 1; i <= AppController.Instance.ChapterCount; i++) {
                 int starCount = 0;
                 // Each chapter has 10 levels: chapter 2 covers 11 to 20.
-                int start = ((i - 1) * 10) + 1;
-                int end = i * 10;
+                int start = ((i - 1) * AppController.LevelsPerChapter) + 1;
+                int end = i * AppController.LevelsPerChapter;
                 for (int j = start; j <= end; j++) {
                     starCount += AppController.Instance.GetLevelStars(j);
                 }
@@ -52,7 +52,7 @@ namespace Water {
                 var item = Instantiate(categoryPrefab, categoryContent);
                 item.gameObject.SetActive(true);
                 // Each chapter can hold at most 30 stars, 10 levels at 3 each.
-                item.SetContent(i, AppController.Instance.GetLevelPreview(start, "thumbs_"), start + "-" + end, starCount + "/" + (10 * 3), start, isUnlocked);
+                item.SetContent(i, AppController.Instance.GetLevelPreview(start, AppController.DefaultThumbnailPrefix), start + "-" + end, starCount + "/" + (AppController.LevelsPerChapter * 3), start, isUnlocked);
                 item.onClick += Item_onClick;
 
                 if (isUnlocked) unlocked += 1;
@@ -83,7 +83,7 @@ namespace Water {
             var item = Instantiate(levelPrefab, levelContent);
             item.gameObject.SetActive(true);
             item.level = level;
-            item.previewImage.texture = AppController.Instance.GetLevelPreview(level, "thumbs_");
+            item.previewImage.texture = AppController.Instance.GetLevelPreview(level, AppController.DefaultThumbnailPrefix);
             item.SetStar(AppController.Instance.GetLevelStars(level));
             item.SetUnlocked(AppController.Instance.IsLevelUnlocked(level));
             // Choosing a level blocks input during the fade, then swaps the Levels scene for an
@@ -104,7 +104,7 @@ namespace Water {
 
         public void Home() {
             // Counts presses of the home button in saved prefs.
-            SecurePrefs.AddLong("tracker_home_push", 1);
+            SecurePrefs.AddLong(AppController.TkHomePush, 1);
             AlbezaController.Instance.DisableInput();
             PanelFade.Show(() => {
                 AlbezaController.Instance.EnableInput();
@@ -142,12 +142,12 @@ namespace Water {
                     ClearLevels();
 
                     // Same 10-level block per chapter as in Start.
-                    int start = ((chapter - 1) * 10) + 1;
-                    int end = chapter * 10;
+                    int start = ((chapter - 1) * AppController.LevelsPerChapter) + 1;
+                    int end = chapter * AppController.LevelsPerChapter;
                     levelText.text = "LEVEL " + start + "-" + end;
                     int completed = 0;
                     int stars = 0;
-                    for (int i = 0; i < 10; i++) {
+                    for (int i = 0; i < AppController.LevelsPerChapter; i++) {
                         var star = AppController.Instance.GetLevelStars(start);
                         if (star > 0) {
                             completed += 1;
@@ -158,10 +158,10 @@ namespace Water {
                         StartCoroutine(SnapLevel(completed));
                     }
 
-                    levelStarText.text = stars + "/" + (10 * 3);
-                    levelCompletedBar.maxValue = 10;
+                    levelStarText.text = stars + "/" + (AppController.LevelsPerChapter * 3);
+                    levelCompletedBar.maxValue = AppController.LevelsPerChapter;
                     levelCompletedBar.value = completed;
-                    levelCompletedText.text = completed + "/" + 10;
+                    levelCompletedText.text = completed + "/" + AppController.LevelsPerChapter;
                 });
         }
 

@@ -41,7 +41,7 @@ namespace Water {
         }
 
         private void OnDestroy() {
-            if (AppController.Instance.HasCustomLevelPreview(level, "thumbs_")
+            if (AppController.Instance.HasCustomLevelPreview(level, AppController.DefaultThumbnailPrefix)
                 && previewImage.texture != null) {
                 Destroy(previewImage.texture);
                 previewImage.texture = null;

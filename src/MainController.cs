@@ -194,7 +194,7 @@ namespace Water
         {
             AppController.Instance.OpenCosmetic();
 			
-			SecurePrefs.AddLong("tracker_collection_push", 1);
+			SecurePrefs.AddLong(AppController.TkCollectionPush, 1);
         }
 
         public void ShowRateUs()

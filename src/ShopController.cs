@@ -47,10 +47,10 @@ namespace Water
             {
                 isButtonWatchVideoVisible = true;
 				
-				SecurePrefs.AddLong("tracker_store_video_icon", 1);
+				SecurePrefs.AddLong(AppController.TkStoreVideoIcon, 1);
             }
 			
-			SecurePrefs.AddLong("tracker_store_video_push", 1);
+			SecurePrefs.AddLong(AppController.TkStoreVideoPush, 1);
 
             AppController.Instance.ShowRewardedAd(() =>
             {
@@ -69,7 +69,7 @@ namespace Water
                 });
                 popup.Show();
 				
-				SecurePrefs.AddLong("tracker_store_video_watch", 1);
+				SecurePrefs.AddLong(AppController.TkStoreVideoWatch, 1);
 
                 // Progress is saved straight after the reward so the coins are not lost.
                 AlbezaController.Instance.SaveProgress();
@@ -103,7 +103,7 @@ namespace Water
 
                 isButtonWatchVideoVisible = true;
 
-                SecurePrefs.AddLong("tracker_store_video_icon", 1);
+                SecurePrefs.AddLong(AppController.TkStoreVideoIcon, 1);
             }
         }
     }
