@@ -733,13 +733,13 @@ namespace Water
             {
                 postfix = string.Empty;
             }
-            var obj = Resources.Load<Texture2D>(ThumbnailPath + "level_" + level + postfix);
-            if (obj == null)
+            var thumbnail = Resources.Load<Texture2D>(ThumbnailPath + "level_" + level + postfix);
+            if (thumbnail == null)
             {
-                obj = Resources.Load<Texture2D>(ThumbnailPath + "level_" + level);
+                thumbnail = Resources.Load<Texture2D>(ThumbnailPath + "level_" + level);
             }
 
-            return obj;
+            return thumbnail;
         }
 
         public void SaveLevelPreview(long level, Texture2D texture, string filePrefix = DefaultThumbnailPrefix)

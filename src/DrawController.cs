@@ -228,12 +228,12 @@ namespace Water
 				var b = this.points[i];
 				var segment = b - a;
 
-				var obj = Spawner.Instance.Spawn("line_collider");
-				obj.transform.SetParent(finished.transform);
-				obj.transform.position = (a + b) * 0.5f;
-				obj.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(segment.y, segment.x) * Mathf.Rad2Deg);
+				var segmentObject = Spawner.Instance.Spawn("line_collider");
+				segmentObject.transform.SetParent(finished.transform);
+				segmentObject.transform.position = (a + b) * 0.5f;
+				segmentObject.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(segment.y, segment.x) * Mathf.Rad2Deg);
 
-				var boxCollider = obj.GetComponent<BoxCollider2D>();
+				var boxCollider = segmentObject.GetComponent<BoxCollider2D>();
 				boxCollider.size = new Vector2(segment.magnitude, LineWidth);
 				finished.colliders.Add(boxCollider);
 			}

@@ -98,17 +98,17 @@ namespace Water {
 					tickTime = 0f;
 				}
 			});
-			int totalPrices = 7;
-			float degreePerPrices = 360f / totalPrices;
+			int totalPrizes = 7;
+			float degreesPerPrize = 360f / totalPrizes;
 			// The final angle is (startRotation + rotation) mod 360, split into seven 51.43°
 			// slices counted from the end. For example, 100 + 300 = 400, which gives 40, slice 0,
 			// and index 6. The index is always between 0 and 6.
-			int priceIndex = totalPrices - Mathf.FloorToInt(((startRotation + rotation) % 360f) / degreePerPrices) - 1;
+			int prizeIndex = totalPrizes - Mathf.FloorToInt(((startRotation + rotation) % 360f) / degreesPerPrize) - 1;
 
 			hints = 0;
 			coins = 0;
 			// The order of these cases must match the slices painted on the wheel.
-			switch (priceIndex) {
+			switch (prizeIndex) {
 				case 0:
 					hints = 1;
 					break;

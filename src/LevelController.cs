@@ -50,7 +50,7 @@ namespace Water {
         }
 
         private Metadata metadata;
-        private List<SleepStart> sleepStart = new List<SleepStart>();
+        private List<SleepStart> sleepStarts = new List<SleepStart>();
         private float simulationStartTime;
         private bool isSimulated;
         private bool isFinished;
@@ -96,8 +96,8 @@ namespace Water {
             }
 
             // enable sleeping start
-            for (int i = 0; i < sleepStart.Count; i++) {
-                sleepStart[i].Simulate();
+            for (int i = 0; i < sleepStarts.Count; i++) {
+                sleepStarts[i].Simulate();
             }
 
             // enable tracking
@@ -160,9 +160,9 @@ namespace Water {
             }
 
             // keep sleep start reference
-            var ss = item.GetComponent<SleepStart>();
-            if (ss != null) {
-                this.sleepStart.Add(ss);
+            var sleepStart = item.GetComponent<SleepStart>();
+            if (sleepStart != null) {
+                this.sleepStarts.Add(sleepStart);
             }
 
             if ( flow != null ) {
@@ -176,20 +176,20 @@ namespace Water {
         /// </summary>
         public void Deserialize(string data) {
             // items
-            var cs = data.Split('|');
+            var fields = data.Split('|');
             int mode = 0;
             string prefabName = string.Empty;
             string transformData = string.Empty;
             string itemData = string.Empty;
-            for (int i = 0; i < cs.Length; i++) {
+            for (int i = 0; i < fields.Length; i++) {
                 if (mode == 0) {
-                    prefabName = cs[i];
+                    prefabName = fields[i];
                     mode = 1;
                 } else if (mode == 1) {
-                    transformData = cs[i];
+                    transformData = fields[i];
                     mode = 2;
                 } else if (mode == 2) {
-                    itemData = cs[i];
+                    itemData = fields[i];
 
                     SpawnItem(prefabName, transformData, itemData);
 

@@ -86,21 +86,21 @@ namespace Water
 
                 if (!initialized)
                 {
-                    var OK = true;
+                    var canPreload = true;
 
                     // Preloading waits until GDPR consent is confirmed where GDPR applies and
                     // until ad preloading is allowed.
                     if(AlbezaController.Instance.IsGDPRApplicable == true && !AlbezaController.Instance.IsGDPRConsentConfirmed)
                     {
-                        OK = false;
+                        canPreload = false;
                     }
 
                     if (!AlbezaController.Instance.IsAllowedToPreloadAds)
                     {
-                        OK = false;
+                        canPreload = false;
                     }
 
-                    if (OK)
+                    if (canPreload)
                     {
                         Albeza.UI.CrossPromo.Thumbnail.Preload(false);
                         initialized = true;

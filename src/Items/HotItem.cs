@@ -23,8 +23,8 @@ namespace Water.Items
 
 			if (coll.gameObject.CompareTag("Drop"))
 			{
-				var obj = Spawner.Instance.Spawn("steam");
-				obj.transform.position = coll.contacts[0].point;
+				var steam = Spawner.Instance.Spawn("steam");
+				steam.transform.position = coll.contacts[0].point;
 				Spawner.Instance.UnSpawn(coll.gameObject.gameObject);
 
 				// Limits the hiss to one play every half second, however many drops hit. Muted

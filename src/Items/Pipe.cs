@@ -49,11 +49,11 @@ namespace Water.Items {
 
         public static void ClearWaters() {
             while (waterContainer.childCount > 0) {
-                var w = waterContainer.GetChild(0);
+                var drop = waterContainer.GetChild(0);
                 // Destroy is deferred to the end of the frame, so the child must be detached
                 // first. Otherwise childCount never drops and the loop never ends.
-                w.SetParent(null);
-                Destroy(w.gameObject);
+                drop.SetParent(null);
+                Destroy(drop.gameObject);
             }
         }
 

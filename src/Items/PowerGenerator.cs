@@ -31,9 +31,9 @@ namespace Water.Items
             power = 0;
         }
 
-        public float AddPower(float p)
+        public float AddPower(float amount)
         {
-            power += p;
+            power += amount;
             return power;
         }
 
