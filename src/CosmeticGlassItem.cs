@@ -67,7 +67,7 @@ public class CosmeticGlassItem : MonoBehaviour
         {
             // Whole seconds since year 1 in UTC; 10,000,000 ticks make one second.
             this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
-            this.panelTimer.gameObject.SetActive(true);
+            this.panelTimer.SetActive(true);
         }
     }
 
@@ -76,7 +76,7 @@ public class CosmeticGlassItem : MonoBehaviour
         this.panelUnlocked.SetActive(state == CosmeticController.State.Unlocked);
         this.panelLocked.SetActive(state == CosmeticController.State.Locked);
         this.panelEquipped.SetActive(state == CosmeticController.State.Equipped);
-        this.imageEquipped.SetActive(this.panelEquipped.gameObject.activeSelf);
+        this.imageEquipped.SetActive(this.panelEquipped.activeSelf);
     }
 
     public void OnClick()
@@ -119,7 +119,7 @@ public class CosmeticGlassItem : MonoBehaviour
     
     void Update()
     {
-        if (this.panelTimer.gameObject.activeSelf)
+        if (this.panelTimer.activeSelf)
         {
             // Remaining seconds are the duration minus the seconds since Init; with 3600 left and
             // 100 seconds gone the timer shows 3500.
@@ -133,7 +133,7 @@ public class CosmeticGlassItem : MonoBehaviour
             {
                 // The timer is hidden first, so Update stops counting; Init shows it again only if
                 // time is still left.
-                this.panelTimer.gameObject.SetActive(false);
+                this.panelTimer.SetActive(false);
                 this.onDurationEnded.Invoke();
                 this.Init(this.id);
             }

@@ -64,7 +64,7 @@ public class CosmeticPencilItem : MonoBehaviour
             // Start point in whole seconds for the countdown in Update; 10,000,000 ticks make one
             // second.
             this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
-            this.panelTimer.gameObject.SetActive(true);
+            this.panelTimer.SetActive(true);
         }
     }
 
@@ -73,7 +73,7 @@ public class CosmeticPencilItem : MonoBehaviour
         this.panelUnlocked.SetActive(state == CosmeticController.State.Unlocked);
         this.panelLocked.SetActive(state == CosmeticController.State.Locked);
         this.panelEquipped.SetActive(state == CosmeticController.State.Equipped);
-        this.imageEquipped.SetActive(this.panelEquipped.gameObject.activeSelf);
+        this.imageEquipped.SetActive(this.panelEquipped.activeSelf);
     }
 
     public void OnClick()
@@ -114,7 +114,7 @@ public class CosmeticPencilItem : MonoBehaviour
 
     void Update()
     {
-        if (this.panelTimer.gameObject.activeSelf)
+        if (this.panelTimer.activeSelf)
         {
             // Seconds left: duration minus seconds since Init; 60 left and 15 gone leaves 45.
             long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond) - this.lastUpdatedDuration));
@@ -126,7 +126,7 @@ public class CosmeticPencilItem : MonoBehaviour
             else
             {
                 // Hidden before Init, so the timer shows again only when a new duration is found.
-                this.panelTimer.gameObject.SetActive(false);
+                this.panelTimer.SetActive(false);
                 this.onDurationEnded.Invoke();
                 this.Init(this.id);
             }

@@ -60,7 +60,7 @@ public class CosmeticWaterItem : MonoBehaviour
         {
             // Whole seconds in UTC at Init, used as the countdown base in Update.
             this.lastUpdatedDuration = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond;
-            this.panelTimer.gameObject.SetActive(true);
+            this.panelTimer.SetActive(true);
         }
     }
 
@@ -109,7 +109,7 @@ public class CosmeticWaterItem : MonoBehaviour
     
     void Update()
     {
-        if (this.panelTimer.gameObject.activeSelf)
+        if (this.panelTimer.activeSelf)
         {
             // Remaining seconds: duration minus elapsed seconds, converted to a whole number.
             long timerLeft = System.Convert.ToInt64(this.duration - ((System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerSecond) - this.lastUpdatedDuration));
@@ -121,7 +121,7 @@ public class CosmeticWaterItem : MonoBehaviour
             else
             {
                 // Hidden before Init, so the countdown stops unless Init finds time left.
-                this.panelTimer.gameObject.SetActive(false);
+                this.panelTimer.SetActive(false);
                 this.onDurationEnded.Invoke();
                 this.Init(this.id);
             }

@@ -110,14 +110,14 @@ namespace Water.Items
 		public void ResetState()
 		{
 			this.face.sprite = this.faceSad;
-			this.particle.gameObject.SetActive(false);
+			this.particle.SetActive(false);
 			this.isSmiling = false;
 		}
 
 		public void ForceExcited()
 		{
 			this.face.sprite = this.faceExcited;
-			this.particle.gameObject.SetActive(false);
+			this.particle.SetActive(false);
 		}
 
 		public void ForceSmile()
@@ -144,8 +144,8 @@ namespace Water.Items
 		{
 			// Switching it off and then on restarts the particle effect even if it is already
 			// active.
-			this.particle.gameObject.SetActive(false);
-			this.particle.gameObject.SetActive(true);
+			this.particle.SetActive(false);
+			this.particle.SetActive(true);
 		}
 
 		/// <summary>

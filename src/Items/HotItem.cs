@@ -25,7 +25,7 @@ namespace Water.Items
 			{
 				var steam = Spawner.Instance.Spawn("steam");
 				steam.transform.position = coll.contacts[0].point;
-				Spawner.Instance.UnSpawn(coll.gameObject.gameObject);
+				Spawner.Instance.UnSpawn(coll.gameObject);
 
 				// Limits the hiss to one play every half second, however many drops hit. Muted
 				// plays still count toward the limit.

@@ -15,25 +15,25 @@ namespace Water.Items
 
 		public void ForceSad()
 		{
-			this.faceSad.gameObject.SetActive(true);
-			this.faceExcited.gameObject.SetActive(false);
-			this.faceHappy.gameObject.SetActive(false);
+			this.faceSad.SetActive(true);
+			this.faceExcited.SetActive(false);
+			this.faceHappy.SetActive(false);
 		}
 
 		public void ForceExcited()
 		{
-			this.faceSad.gameObject.SetActive(false);
-			this.faceExcited.gameObject.SetActive(true);
-			this.faceHappy.gameObject.SetActive(false);
+			this.faceSad.SetActive(false);
+			this.faceExcited.SetActive(true);
+			this.faceHappy.SetActive(false);
 		}
 
 		public void ForceHappy()
 		{
-			this.faceSad.gameObject.SetActive(false);
-			this.faceExcited.gameObject.SetActive(false);
-			this.faceHappy.gameObject.SetActive(true);
+			this.faceSad.SetActive(false);
+			this.faceExcited.SetActive(false);
+			this.faceHappy.SetActive(true);
 			// The particles are never switched off by the other faces.
-			this.particle.gameObject.SetActive(true);
+			this.particle.SetActive(true);
 		}
 	}
 }

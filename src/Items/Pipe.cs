@@ -118,27 +118,27 @@ namespace Water.Items {
         /// Shows only the sprite that matches the direction and derives the launch vector from it.
         /// </summary>
         private void UpdatePipeData() {
-            pipeHorizontal.gameObject.SetActive(false);
-            pipeVertical.gameObject.SetActive(false);
+            pipeHorizontal.SetActive(false);
+            pipeVertical.SetActive(false);
             switch (data.direction) {
                 case Direction.Top:
                     directionAngle = 0;
-                    pipeVertical.gameObject.SetActive(true);
+                    pipeVertical.SetActive(true);
                     pipeVertical.transform.localRotation = Quaternion.Euler(0, 0, 180);
                     break;
                 case Direction.Right:
                     directionAngle = 270;
-                    pipeHorizontal.gameObject.SetActive(true);
+                    pipeHorizontal.SetActive(true);
                     pipeHorizontal.transform.localRotation = Quaternion.identity;
                     break;
                 case Direction.Bottom:
                     directionAngle = 180;
-                    pipeVertical.gameObject.SetActive(true);
+                    pipeVertical.SetActive(true);
                     pipeVertical.transform.localRotation = Quaternion.identity;
                     break;
                 case Direction.Left:
                     directionAngle = 90;
-                    pipeHorizontal.gameObject.SetActive(true);
+                    pipeHorizontal.SetActive(true);
                     pipeHorizontal.transform.localRotation = Quaternion.Euler(0, 0, 180);
                     break;
             }
