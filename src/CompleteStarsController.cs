@@ -33,9 +33,9 @@ public class CompleteStarsController : SceneSingleton<CompleteStarsController>
     {
 		// Every element starts at zero scale so the staggered pop-in below can grow each one from
 		// nothing.
-		star1.transform.localScale = 
-        star2.transform.localScale = 
-        star3.transform.localScale = 
+		star1.localScale = 
+        star2.localScale = 
+        star3.localScale = 
         titleText.transform.localScale =
         buttonWatchVideo.transform.localScale =
         buttonSkip.transform.localScale = Vector3.zero;
@@ -53,15 +53,15 @@ public class CompleteStarsController : SceneSingleton<CompleteStarsController>
             yield return null;
         }
 
-		star1.transform.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
+		star1.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
 
 		yield return Wait.For(0.05f);
 
-		star2.transform.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
+		star2.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
 
 		yield return Wait.For(0.05f);
 
-		star3.transform.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
+		star3.DOScale(Vector3.one, 0.33f).SetEase(Ease.OutBack);
 
 		yield return Wait.For(0.1f);
 

@@ -43,7 +43,7 @@ namespace Water {
 		public void ShowIntro() {
 			HideAll();
 			panelIntro.gameObject.SetActive(true);
-			panelIntro.transform.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
+			panelIntro.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
 			toggleAnalytics.SetState(true, false);
 			toggleAds.SetState(true, false);
 		}
@@ -51,19 +51,19 @@ namespace Water {
 		public void ShowSettingsIntro() {
 			HideAll();
 			panelSettingsIntro.gameObject.SetActive(true);
-			panelSettingsIntro.transform.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
+			panelSettingsIntro.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
 		}
 
 		public void ShowSettings() {
 			HideAll();
 			panelSettings.gameObject.SetActive(true);
-			panelSettings.transform.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
+			panelSettings.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
 		}
 
 		public void ShowSad() {
 			HideAll();
 			panelSad.gameObject.SetActive(true);
-			panelSad.transform.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
+			panelSad.DOPunchScale(Vector3.one * 0.15f, 0.2f).SetEase(Ease.OutBack);
 		}
 
 		/// <summary>

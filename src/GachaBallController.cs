@@ -39,7 +39,7 @@ namespace Water {
 
 			// Hide reward buttons
 			buttonGet.transform.localScale = Vector3.zero;
-			gachaBox.transform.localScale = Vector3.zero;
+			gachaBox.localScale = Vector3.zero;
 			buttonRollAgain.gameObject.SetActive(false);
 			buttonDoubleUp.gameObject.SetActive(false);
 			buttonSkip.gameObject.SetActive(false);
@@ -62,7 +62,7 @@ namespace Water {
 			// in from 0.25 s.
 			sequence = DOTween.Sequence();
 			// Pop up box
-			sequence.Insert(0f, gachaBox.transform.DOScale(1f, 0f));
+			sequence.Insert(0f, gachaBox.DOScale(1f, 0f));
 			sequence.Insert(0f, gachaBox.DOAnchorPos(originalPos, 0.5f).SetEase(Ease.OutBounce, 1f));
 
 			// Show get button

@@ -62,11 +62,11 @@ namespace Water {
 					// Add reward
 					if (hints > 0) {
 						AppController.Instance.AddHints(hints, "spin");
-						CurrencyEffectController.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
+						CurrencyEffectController.Instance.SpawnHints(hints, wheel.position, PanelHints.Instance, Color.white);
 					}
 					if (coins > 0) {
 						AppController.Instance.AddCoins(coins, "spin");
-						CurrencyEffectController.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
+						CurrencyEffectController.Instance.SpawnCoins(coins, wheel.position, PanelCoins.Instance, Color.white);
 					}
 
 					isDoubleUp = false;
@@ -84,14 +84,14 @@ namespace Water {
 			buttonSpin.transform.DOScale(0f, 0.2f);
 			// Tick
 			float tickTime = 0f;
-			float lastRotation = wheel.transform.eulerAngles.z;
+			float lastRotation = wheel.eulerAngles.z;
 			// The extra angle is a whole number from 0 to 359. On top of it the wheel makes 8 or 9
 			// full turns, because the int upper bound is exclusive.
 			int rotation = Random.Range(0, 360);
 			wheel.DORotate(new Vector3(0f, 0f, -(Random.Range(8, 10) * 360 + rotation)), Random.Range(5f, 7f), RotateMode.LocalAxisAdd).SetEase(Ease.InOutQuint).OnUpdate(() => {
 				// The tick sound plays each time about 50 degrees of movement has built up.
-				float deltaRotation = Mathf.Abs(wheel.transform.rotation.eulerAngles.z - lastRotation);
-				lastRotation = wheel.transform.rotation.eulerAngles.z;
+				float deltaRotation = Mathf.Abs(wheel.rotation.eulerAngles.z - lastRotation);
+				lastRotation = wheel.rotation.eulerAngles.z;
 				tickTime += deltaRotation;
 				if (tickTime >= 50f) {
 					AudioManager.Instance.Play(soundSpin, Random.Range(0.5f, 1f));
@@ -141,11 +141,11 @@ namespace Water {
 			// Add reward
 			if (hints > 0) {
 				AppController.Instance.AddHints(hints, "spin");
-				CurrencyEffectController.Instance.SpawnHints(hints, wheel.transform.position, PanelHints.Instance, Color.white);
+				CurrencyEffectController.Instance.SpawnHints(hints, wheel.position, PanelHints.Instance, Color.white);
 			}
 			if (coins > 0) {
 				AppController.Instance.AddCoins(coins, "spin");
-				CurrencyEffectController.Instance.SpawnCoins(coins, wheel.transform.position, PanelCoins.Instance, Color.white);
+				CurrencyEffectController.Instance.SpawnCoins(coins, wheel.position, PanelCoins.Instance, Color.white);
 			}
 			// Saves progress right after granting, before input is enabled again.
 			AlbezaController.Instance.SaveProgress();

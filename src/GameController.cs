@@ -64,12 +64,12 @@ namespace Water
 
 			WaterCamera.Instance.SetColor(Cosmetics.GetUsedWater().color);
 
-			this.currentLevel = GameController.selectedLevel;
+			this.currentLevel = selectedLevel;
 
 			// The flow has to exist before the view and the level data, because Deserialize and
 			// Ready run against it.
-			LevelController.Instance.Initialize(AppController.Instance.LoadFlow(GameController.selectedGameClass));
-			this.view = Instantiate(AppController.Instance.LoadView(GameController.selectedGameClass));
+			LevelController.Instance.Initialize(AppController.Instance.LoadFlow(selectedGameClass));
+			this.view = Instantiate(AppController.Instance.LoadView(selectedGameClass));
 			this.view.Initialize();
 
 			// Listeners are attached before Ready, so an outcome raised during setup still reaches
@@ -77,7 +77,7 @@ namespace Water
 			LevelController.Instance.onCompleted.AddListener(this.LevelController_onComplete);
 			LevelController.Instance.onFailed.AddListener(this.LevelController_onFailed);
 
-			LevelController.Instance.Deserialize(AppController.Instance.LoadLevel(GameController.selectedGameClass, this.currentLevel).text);
+			LevelController.Instance.Deserialize(AppController.Instance.LoadLevel(selectedGameClass, this.currentLevel).text);
 			LevelController.Instance.Ready();
 
 			// Tutorials never get the automatic hint, even after a retry that had one showing.
@@ -196,7 +196,7 @@ namespace Water
 				Pipe.ClearWaters();
 
 				// Captured before unloading, while DrawController still holds this scene's state.
-				GameController.showHintOnRetry = DrawController.Instance.IsHintShown;
+				showHintOnRetry = DrawController.Instance.IsHintShown;
 
 				SceneManager.UnloadSceneAsync("Game");
 				SceneManager.LoadScene("Game", LoadSceneMode.Additive);

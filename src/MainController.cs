@@ -115,12 +115,12 @@ namespace Water
 
             // The glass anchor sits halfway between the title and the play button, e.g. title at
             // y=900 and play at y=500 gives y=700.
-            glassAnchor.transform.position = new Vector2(glassAnchor.transform.position.x, (titleImage.transform.position.y + buttonPlay.position.y) * 0.5f);
+            glassAnchor.position = new Vector2(glassAnchor.position.x, (titleImage.transform.position.y + buttonPlay.position.y) * 0.5f);
             // Converts the anchor's screen point to world space so the glass follows the layout at
             // any resolution.
-            glass.transform.position = CameraEx.Instance.Camera.ScreenToWorldPoint(glassAnchor.transform.position).ToVector2();
+            glass.transform.position = CameraEx.Instance.Camera.ScreenToWorldPoint(glassAnchor.position).ToVector2();
             // Keeps the table a fixed 0.864 world units under the glass.
-            table.transform.position = glass.transform.position + Vector3.down * 0.864f;
+            table.position = glass.transform.position + Vector3.down * 0.864f;
         }
 
 		public void SetMainUIEnabled(bool enabled)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Five;
-using static UnityEngine.UI.Image;
 
 namespace Water.Items
 {

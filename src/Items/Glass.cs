@@ -45,7 +45,7 @@ namespace Water.Items
 		/// <summary>
 		/// The fraction of triggers holding water, from 0 to 1. For example, 3 of 4 gives 0.75.
 		/// </summary>
-		public float Volume { get { return Mathf.Min(1f, (float)this.statusDict.Count / (float)this.triggers.Length); } }
+		public float Volume { get { return Mathf.Min(1f, (float)this.statusDict.Count / this.triggers.Length); } }
 
 		private void Reset()
 		{

@@ -23,8 +23,7 @@ namespace Water.Items
 			{
 				// DeltaAngle takes the short way around, so going from 350 to 10 counts as 20
 				// degrees, not 340. Either direction adds power.
-				var r = Mathf.Abs(Mathf.DeltaAngle(this.lastRotation, this.rb.rotation));
-				this.AddPower(r);
+				this.AddPower(Mathf.Abs(Mathf.DeltaAngle(this.lastRotation, this.rb.rotation)));
 				this.lastRotation = this.rb.rotation;
 			}
 		}

@@ -43,7 +43,7 @@ namespace Water.Items
         /// </summary>
         private void LateUpdate()
         {
-            arrow.transform.rotation = Quaternion.identity;
+            arrow.rotation = Quaternion.identity;
         }
     }
 }
