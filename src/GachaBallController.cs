@@ -116,7 +116,7 @@ namespace Water {
 					}
 
 					isDoubleUp = false;
-					// Reenable Spin bbutton
+					// Re-enable the roll-again button
 					buttonRollAgain.gameObject.SetActive(true);
 					buttonRollAgain.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack);
 				}

@@ -70,7 +70,7 @@ namespace Water {
 					}
 
 					isDoubleUp = false;
-					// Reenable Spin bbutton
+					// Re-enable the spin-again button
 					buttonSpinAgain.gameObject.SetActive(true);
 					buttonSpinAgain.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack);
 				}
